@@ -458,12 +458,12 @@ namespace Catch_A_Cold
                 if (Math.IEEERemainder(Immunity, 6) == 0)
                 {
                     if (FillColor.A != 0)
-                        FillColor = new Color(FillColor.R, FillColor.G, FillColor.B, 0);
+                        FillColor = new Color(FillColor.R, FillColor.G, FillColor.B, (byte)0);
                     else
-                        FillColor = new Color(FillColor.R, FillColor.G, FillColor.B, 255);
+                        FillColor = new Color(FillColor.R, FillColor.G, FillColor.B, (byte)255);
                 }
                 if (Immunity <= 0)
-                    FillColor = new Color(FillColor.R, FillColor.G, FillColor.B, 255);
+                    FillColor = new Color(FillColor.R, FillColor.G, FillColor.B, (byte)255);
             }
             else
             {

@@ -32,7 +32,7 @@ namespace Catch_A_Cold
             Acceleration += new Vector2(random.Next((int)(-sFactor * 100), (int)(sFactor * 100f + 1) ) / 100f, random.Next((int)(-sFactor * 100), (int)(sFactor * 100f + 1)) / 100f);
             // Keeps acceleration at a length of 4 or less, with its direction unchanged.
             if (Acceleration.Length() > 4)
-                Acceleration = Microsoft.Xna.Framework.OddsNEnds.NormalizeWithoutNA(Acceleration) * 4;
+                Acceleration = OddsNEnds.NormalizeWithoutNA(Acceleration) * 4;
             // Clamps the hoop to the band and turns the Y acceleration back inward so it drifts
             // away from the edge it hit. Velocity is left alone, so the turn takes a few frames.
             if (Position.Y < ymin)
@@ -50,7 +50,7 @@ namespace Catch_A_Cold
             Velocity += Acceleration;
             // Caps speed at 17 units per frame.
             if (Velocity.Length() > 17)
-                Velocity = Microsoft.Xna.Framework.OddsNEnds.NormalizeWithoutNA(Velocity) * 17;
+                Velocity = OddsNEnds.NormalizeWithoutNA(Velocity) * 17;
             Position += Velocity;
             // The countdown restarts from SpawnTime, so a change to SpawnTime takes effect from
             // the next cycle.

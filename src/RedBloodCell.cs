@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using OddsNEnds;
+using static Catch_A_Cold.OddsNEnds;
 
 namespace Catch_A_Cold
 {

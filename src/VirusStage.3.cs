@@ -1309,7 +1309,7 @@ namespace Catch_A_Cold
                                                 {
                                                     BulletCounter = MaxBulletCounter;
                                                     Bullet newbullet = new Bullet(base.Game.GraphicsDevice, random.Next(), base.Game.Content, new Color(this.Player[i].FillColor.R,
-                                                        this.Player[i].FillColor.G, this.Player[i].FillColor.B, 255));
+                                                        this.Player[i].FillColor.G, this.Player[i].FillColor.B, (byte)255));
                                                     // Abs on the cosine keeps the bullet's X velocity
                                                     // forward, whatever the rotation. Its speed is 30
                                                     // above the player's own, so it always outruns the
@@ -1353,7 +1353,7 @@ namespace Catch_A_Cold
                                                     BulletCounter = MaxBulletCounter;
 
                                                     Bullet newbullet = new Bullet(base.Game.GraphicsDevice, random.Next(), base.Game.Content, new Color(this.Player[i].FillColor.R,
-                                                        this.Player[i].FillColor.G, this.Player[i].FillColor.B, 255));
+                                                        this.Player[i].FillColor.G, this.Player[i].FillColor.B, (byte)255));
 
                                                     newbullet.Velocity = new Vector2((this.Player[i].Speed + 30) * (float)newdir.X,
                                                         (this.Player[i].Speed + 30) * (float)newdir.Y);
@@ -1498,7 +1498,7 @@ namespace Catch_A_Cold
                                                     {
                                                         BulletCounter = MaxBulletCounter;
                                                         Bullet newbullet = new Bullet(base.Game.GraphicsDevice, random.Next(), base.Game.Content, new Color(this.Player[i].FillColor.R,
-                                                            this.Player[i].FillColor.G, this.Player[i].FillColor.B, 255));
+                                                            this.Player[i].FillColor.G, this.Player[i].FillColor.B, (byte)255));
                                                         // Keyboard shots use a fixed speed of 50 instead of
                                                         // one based on the player's speed. Abs on the cosine
                                                         // keeps them moving forward.
@@ -1652,12 +1652,12 @@ namespace Catch_A_Cold
                                             // Back leaves the match. The network session is
                                             // disposed before the finish callback gets the player
                                             // data.
-                                            if (frmFinish != null)
+                                            if (MainMenu != null)
                                             {
                                                 if (Animations.networkSession != null)
                                                     Animations.networkSession.Dispose();
 
-                                                frmFinish(playerData);
+                                                MainMenu(playerData);
                                             }
                                         }
                                     }
@@ -2066,8 +2066,8 @@ namespace Catch_A_Cold
                                         if (Animations.networkSession != null)
                                             Animations.networkSession.Dispose();
 
-                                        if (frmFinish != null)
-                                            frmFinish(playerData);
+                                        if (MainMenu != null)
+                                            MainMenu(playerData);
                                     }
                                     else
                                     {
@@ -2087,8 +2087,8 @@ namespace Catch_A_Cold
                                         if (Animations.networkSession != null)
                                             Animations.networkSession.Dispose();
 
-                                        if (frmFinish != null)
-                                            frmFinish(playerData);
+                                        if (MainMenu != null)
+                                            MainMenu(playerData);
                                     }
                                     else
                                     {

@@ -33,7 +33,7 @@ namespace Catch_A_Cold
             {
                 // Each non-empty line of the bundled list is "title;description", and the title is
                 // compared with key.
-                System.IO.StreamReader awardReader = new System.IO.StreamReader(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("Virus.Awards.txt"));
+                System.IO.StreamReader awardReader = new System.IO.StreamReader(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("CatchACold.Awards.txt"));
                 string awardData;
                 string[] awardDataItems;
                 while ((awardData = awardReader.ReadLine()) != null)
@@ -65,6 +65,5 @@ namespace Catch_A_Cold
         }
 
         public delegate void CompletedStage(Player[] player);
-        public delegate void ToMainMenu(Player[] player);
     }
 }

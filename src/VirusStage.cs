@@ -427,10 +427,12 @@ namespace Catch_A_Cold
         {
             // Xbox 360 thread affinity. Each loader runs on its own hardware thread (5 here, 3, 4
             // and 1 for the helpers) so they load in parallel.
+#if XBOX
             Thread.CurrentThread.SetProcessorAffinity(new int[] { 5 });
+#endif
             Animations.ScaleFactor = 1F;
             effect = Game.Content.Load<Effect>("Effects");
-            Kooteney = Game.Content.Load<SpriteFont>("Kooteney");
+            Kooteney = Game.Content.Load<SpriteFont>("Kootenay");
             ViralSong[0] = Game.Content.Load<Song>("Lemmon1");
             ViralSong[1] = Game.Content.Load<Song>("Lemmon4");
             loadPercent += 4;
@@ -521,7 +523,9 @@ namespace Catch_A_Cold
         {
             // This runs on the LoadAllThroughThread thread, so it sets the same hardware thread
             // again.
+#if XBOX
             Thread.CurrentThread.SetProcessorAffinity(new int[] { 5 });
+#endif
             LoadThread1 = new Thread(new ThreadStart(LoadBlurs));
             LoadThread1.Start();
             LoadThread2 = new Thread(new ThreadStart(LoadFirsts));
@@ -532,7 +536,9 @@ namespace Catch_A_Cold
 
         private void LoadBlurs()
         {
+#if XBOX
             Thread.CurrentThread.SetProcessorAffinity(new int[] { 3 });
+#endif
             // The disconnect message is built here once. Its close handler, SessionEnded, returns
             // to the main menu.
             frmSessionEnded = new AmoebaForm(Game.GraphicsDevice, "The Xbox Live session has been disconnected.", new Vector2(view.TitleSafeArea.Width / 2, 100), true, MessageFont);
@@ -568,7 +574,9 @@ namespace Catch_A_Cold
 
         private void LoadFirsts()
         {
+#if XBOX
             Thread.CurrentThread.SetProcessorAffinity(new int[] { 4 });
+#endif
             // Six cell animations with 3 to 8 waves are generated in advance. LoadWBC reuses them
             // so it does not generate animations during play.
             StorageWBC = new List<WhiteBloodCell>();
@@ -587,7 +595,9 @@ namespace Catch_A_Cold
 
         private void LoadLists()
         {
+#if XBOX
             Thread.CurrentThread.SetProcessorAffinity(new int[] { 1 });
+#endif
             Bullets = new List<Bullet>();
             WBC = new List<WhiteBloodCell>();
             RBC = new List<RedBloodCell>();

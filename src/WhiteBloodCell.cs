@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using OddsNEnds;
+using static Catch_A_Cold.OddsNEnds;
 
 namespace Catch_A_Cold
 {
@@ -42,7 +42,7 @@ namespace Catch_A_Cold
             Velocity.Y = random.Next(-9, 10);
             // The scale is left unchanged only for the multiplayer SizeMatters combination; every
             // other mode divides by Animations.ScaleFactor.
-            if (!(Animations.GameType == GameType.Multiplayer && Animations.SinglePlayerGameType == SinglePlayerGameType.SizeMatters))
+            if (!(Animations.GameType != GameType.SinglePlayer && Animations.SinglePlayerGameType == SinglePlayerGameType.SizeMatters))
             {
                 scale = 1 / Animations.ScaleFactor;
             }
