@@ -1986,9 +1986,9 @@ namespace Catch_A_Cold
                                         }
 
                                         // This also grants the win here without the unlock step
-                                        // above. It is skipped once the race is finished, so it
-                                        // fires only once.
-                                        if (this.Player[0].CurrentSurvivalDistance > TargetDistance && Animations.gameMenu != GameMenu.Finished)
+                                        // above. It is skipped once the race is finished or over,
+                                        // so it fires only once.
+                                        if (this.Player[0].CurrentSurvivalDistance > TargetDistance && Animations.gameMenu == GameMenu.Playing)
                                         {
                                             this.Player[0].Winner = true;
                                             Animations.gameMenu = GameMenu.Finished;
