@@ -258,6 +258,7 @@ namespace Catch_A_Cold
                     }
                 }
                 frmOnline.Update(GamePad.GetState(Animations.playerIndex[0]), Keyboard.GetState());
+                frmTrial.Update(GamePad.GetState(Animations.playerIndex[0]), Keyboard.GetState());
                 // While the system guide or the online-required form is open, all menu input is
                 // ignored.
                 if (Guide.IsVisible || frmOnline.Visible)
