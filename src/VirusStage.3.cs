@@ -1661,6 +1661,25 @@ namespace Catch_A_Cold
                                             }
                                         }
                                     }
+                                    else
+                                    {
+                                        // The keyboard resumes with Enter and leaves the match with Escape.
+                                        if (this.Player[i].ks.IsKeyDown(Keys.Enter) && this.Player[i].PrevKS.IsKeyUp(Keys.Enter))
+                                        {
+                                            isPaused = false;
+                                            Animations.gameMenu = GameMenu.Playing;
+                                        }
+                                        else if (this.Player[i].ks.IsKeyDown(Keys.Escape) && this.Player[i].PrevKS.IsKeyUp(Keys.Escape))
+                                        {
+                                            if (MainMenu != null)
+                                            {
+                                                if (Animations.networkSession != null)
+                                                    Animations.networkSession.Dispose();
+
+                                                MainMenu(playerData);
+                                            }
+                                        }
+                                    }
                                 }
                             }
 

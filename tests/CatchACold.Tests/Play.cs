@@ -19,10 +19,17 @@ namespace Catch_A_Cold.Tests
             get { return (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
         }
 
+        // Game.Run's loop runs the GL work that loading threads hand to the main thread after each
+        // frame; RunOneFrame alone does not.
+        static MethodInfo RunQueuedWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+
         public static void Frames(Game game, int count)
         {
             for (int i = 0; i < count; i++)
+            {
                 game.RunOneFrame();
+                RunQueuedWork.Invoke(null, null);
+            }
         }
 
         public static void Press(Game game, Keys key)
