@@ -16,111 +16,8 @@ namespace Catch_A_Cold.Tests
     /// <summary>
     /// One test a job of JOBS.md, each played through Game1 with the keyboard, frame by frame.
     /// </summary>
-    public class JobTests : IDisposable
+    public class JobTests : GameTest
     {
-        Game1 game;
-        string saveRoot;
-
-        public JobTests()
-        {
-            saveRoot = Path.Combine(Path.GetTempPath(), "catchacold-tests-" + Guid.NewGuid());
-            Environment.SetEnvironmentVariable("CATCHACOLD_SAVE_ROOT", saveRoot);
-            Guide.IsTrialMode = true;
-            NewGame();
-        }
-
-        /// <summary>
-        /// A game of its own for each test. Disposing a game closes OpenAL but leaves it marked
-        /// open, so it is marked closed to be opened again.
-        /// </summary>
-        void NewGame()
-        {
-            typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-            SoundEffect.Initialize();
-            game = new Game1();
-            game.IsFixedTimeStep = false;
-        }
-
-        public void Dispose()
-        {
-            // A stage still loading has threads that would outlive the game.
-            foreach (VirusStage stage in game.Components.OfType<VirusStage>())
-                for (int i = 0; i < 3000 && Play.Field<bool>(stage, "Loading"); i++)
-                    Play.Frames(game, 1);
-            game.Dispose();
-            Guide.IsTrialMode = true;
-            if (Animations.networkSession != null)
-                Animations.networkSession.Dispose();
-            Animations.networkSession = null;
-            if (Directory.Exists(saveRoot))
-                Directory.Delete(saveRoot, true);
-        }
-
-        StartUpScreen Start
-        {
-            get { return game.Components.OfType<StartUpScreen>().Single(); }
-        }
-
-        VirusStage Stage
-        {
-            get { return game.Components.OfType<VirusStage>().Single(); }
-        }
-
-        bool Flag(string name)
-        {
-            return Play.Field<bool>(Start, name);
-        }
-
-        /// <summary>
-        /// Splash, then Enter at the title: sign-in, storage and the carousel.
-        /// </summary>
-        void ToCarousel()
-        {
-            Play.Frames(game, 216);
-            Play.Press(game, Keys.Enter);
-            Play.Frames(game, 4);
-        }
-
-        void Choose(int rights)
-        {
-            for (int i = 0; i < rights; i++)
-            {
-                Play.Press(game, Keys.Right);
-                Play.Frames(game, 16);
-            }
-            Play.Press(game, Keys.Enter);
-        }
-
-        static void SaveProfile(Player player)
-        {
-            StorageDevice device = StorageDevice.EndShowSelector(StorageDevice.BeginShowSelector(PlayerIndex.One, null, null));
-            OddsNEnds.SaveData(device, typeof(Player), player, "Some Multiplayer Game");
-        }
-
-        void LoadAndStart()
-        {
-            while (Play.Field<bool>(Stage, "Loading"))
-                Play.Frames(game, 1);
-            Play.Frames(game, 2);
-            Play.Press(game, Keys.Enter);
-            Assert.Equal(GameMenu.Playing, Animations.gameMenu);
-        }
-
-        /// <summary>
-        /// Each keyboard player reads the same Enter: the first press skips the results, the next
-        /// leaves, so with two players one press does both.
-        /// </summary>
-        void ThroughResultsToMenu(int presses)
-        {
-            for (int i = 0; i < 200 && Animations.gameMenu != GameMenu.GameOver; i++)
-                Play.Frames(game, 1);
-            Assert.Equal(GameMenu.GameOver, Animations.gameMenu);
-            for (int i = 0; i < presses; i++)
-                Play.Press(game, Keys.Enter);
-            Assert.Empty(game.Components.OfType<VirusStage>());
-            Assert.True(Start.Enabled);
-        }
-
         [Fact]
         public void StartShowsTheSplashThenTheTitle()
         {
@@ -274,6 +171,9 @@ namespace Catch_A_Cold.Tests
                 Play.Press(game, Keys.Enter);
                 Assert.Single(game.Components.OfType<VirusStage>());
                 Assert.False(Start.Enabled);
+                while (Play.Field<bool>(Stage, "Loading"))
+                    Play.Frames(game, 1);
+                Assert.Equal(2, Play.Field<int>(Stage, "Players"));
             }
         }
 
