@@ -324,6 +324,10 @@ namespace Catch_A_Cold
                             }
                         }
                     }
+                    else if (ks.IsKeyDown(Keys.Escape) && PrevKS.IsKeyUp(Keys.Escape))
+                    {
+                        if (exit != null) exit();
+                    }
                 }
                 else if (Player2PressStart)
                 {

@@ -238,7 +238,7 @@ namespace Catch_A_Cold.Tests
         {
             Play.Frames(game, 216);
             StartUpScreen start = Start;
-            Play.Field<StartUpScreen.ExitGame>(start, "exit")();
+            Play.Press(game, Keys.Escape);
             Assert.DoesNotContain(start, game.Components);
             Assert.False(start.Enabled);
         }
