@@ -138,7 +138,7 @@ namespace Catch_A_Cold
                 {
                     if (Animations.GameType == GameType.XboxLiveHost)
                     {
-                        NetworkData = NetworkData + "^GameTime*" + trueGameTimeSpan.Seconds;
+                        NetworkData = NetworkData + "^GameTime*" + (int)trueGameTimeSpan.TotalSeconds;
                     }
                     NetworkData = NetworkData + "^DistanceTravelled*" + Player[0].Offset.X;
                     NetworkData = NetworkData + "^TopSpeed*" + Player[0].TopSpeed;
@@ -230,7 +230,7 @@ namespace Catch_A_Cold
                         // Lifetime distance and play time are accumulated here, so the
                         // distance-based awards below compare against the running total, not just
                         // this game.
-                        playerData[j].SecondsPlayed += trueGameTimeSpan.Seconds;
+                        playerData[j].SecondsPlayed += (int)trueGameTimeSpan.TotalSeconds;
                         if (Players == 1)
                         {
                             // Single-player mode awards are granted only for completing level III.

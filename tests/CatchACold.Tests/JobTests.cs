@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -134,12 +135,16 @@ namespace Catch_A_Cold.Tests
             LoadAndStart();
 
             GeneratedVirus[] players = Play.Field<GeneratedVirus[]>(Stage, "Player");
+            // A race of over a minute and a half adds its whole length to the seconds played.
+            FieldInfo started = typeof(VirusStage).GetField("StartGameTime", BindingFlags.NonPublic | BindingFlags.Instance);
+            started.SetValue(Stage, (TimeSpan)started.GetValue(Stage) - TimeSpan.FromSeconds(90));
             players[1].Offset.X = 50001;
             Play.Frames(game, 2);
             Assert.True(players[1].Winner);
             Assert.True(players[0].Loser);
             ThroughResultsToMenu(1);
             Assert.True(Start.playerData[0].Awards.Single(a => a.Title == "Lonely").Achieved);
+            Assert.InRange(Start.playerData[0].SecondsPlayed, 90, 150);
         }
 
         [Fact]
