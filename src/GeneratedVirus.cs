@@ -492,11 +492,12 @@ namespace Catch_A_Cold
             if (Speed > TopSpeed)
             { TopSpeed = Speed; TopSpeedThisDeath = Speed; }
 
-            // The world scrolls by the forward component of the velocity; the germ's screen X
-            // moves the other way to stay in place, while a dead germ drifts vertically instead.
+            // The world scrolls by the forward component of the velocity; a living germ climbs or
+            // dives by the sideways one, while a dead germ's screen X moves the other way so it
+            // stays in place.
             CurrentSurvivalDistance += (float)(Math.Cos(Rotation) * Speed);
             Offset.X += (float)(Math.Cos(Rotation) * Speed);
-            if (!GameOver)
+            if (GameOver)
                 Position.X -= (float)(Math.Cos(Rotation) * Speed);
             else
                 Position.Y += (float)(Math.Sin(Rotation) * Speed);

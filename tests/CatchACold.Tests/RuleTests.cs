@@ -216,5 +216,20 @@ namespace Catch_A_Cold.Tests
             Assert.True(virus.WallHit);
             Assert.Equal(GameMenu.Playing, Animations.gameMenu);
         }
+
+        [Fact]
+        public void ALivingVirusClimbsByItsTiltAndKeepsItsPlaceOnTheScreenWhileADeadOneFallsBehind()
+        {
+            GeneratedVirus virus = StartSinglePlayer(SinglePlayerGameType.SizeMatters, SinglePlayerLevel.I, new Player(new Random(), null));
+            Vector2 start = virus.Position;
+            virus.Rotation = -0.3f;
+            virus.Update(virus.VirusUpgradeStage);
+            Assert.Equal(start.X, virus.Position.X);
+            Assert.True(virus.Position.Y < start.Y);
+
+            virus.GameOver = true;
+            virus.Update(virus.VirusUpgradeStage);
+            Assert.True(virus.Position.X < start.X);
+        }
     }
 }
