@@ -683,9 +683,10 @@ namespace Catch_A_Cold
                 for (int i = 0; i < Players; i++)
                 {
                     RenderTarget2D temp = Player[i].RenderTarget;
-                    // Only the central 80% of each target is shown. The 10% border leaves room for
+                    // Only the title-safe part of each target is shown, the part its scene is placed
+                    // in. On the Xbox 360 that is the central 80%, whose border leaves room for
                     // rotation without exposing the target's edges.
-                    Rectangle targetVis = new Rectangle((int)(temp.Width * .1f), (int)(temp.Height * .1f), (int)(temp.Width * .8f), (int)(temp.Height * .8f));
+                    Rectangle targetVis = view.TitleSafeArea;
                     SpriteEffects flipped = SpriteEffects.None;
                     // The image is flipped on both axes once the combined rotation passes certain
                     // quarter turns, so the scene is not shown upside down.

@@ -231,5 +231,20 @@ namespace Catch_A_Cold.Tests
             virus.Update(virus.VirusUpgradeStage);
             Assert.True(virus.Position.X < start.X);
         }
+
+        [Fact]
+        public void TheStageFillsTheWindowAndShowsTheVirusAndBothWalls()
+        {
+            GeneratedVirus virus = StartSinglePlayer(SinglePlayerGameType.SizeMatters, SinglePlayerLevel.I, new Player(new Random(), null));
+            Stage.Draw(new GameTime());
+            int width = Device.PresentationParameters.BackBufferWidth, height = Device.PresentationParameters.BackBufferHeight;
+            Color[] screen = new Color[width * height];
+            Device.GetBackBufferData(screen);
+            Color inside = screen[height / 2 * width + width - 3];
+            Assert.NotEqual(Color.Black, inside);
+            Assert.NotEqual(inside, screen[5 * width + width - 3]);
+            Assert.Equal(screen[5 * width + width - 3], screen[(height - 5) * width + width - 3]);
+            Assert.NotEqual(inside, screen[(int)virus.Position.Y * width + (int)virus.Position.X]);
+        }
     }
 }
