@@ -97,8 +97,8 @@ namespace Catch_A_Cold
             {
                 if (ks.IsKeyDown(Keys.A) || ks.IsKeyDown(Keys.Enter))
                 {
-                    // On the keyboard, right gives 0, top 1 and left 2.
-                    if (RightSelected)
+                    // As on the pad, left gives 0, top 1 and right 2.
+                    if (LeftSelected)
                     {
                         if (OnClick != null) OnClick(0);
                     }
@@ -106,7 +106,7 @@ namespace Catch_A_Cold
                     {
                         if (OnClick != null) OnClick(1);
                     }
-                    else if (LeftSelected)
+                    else if (RightSelected)
                     {
                         if (OnClick != null) OnClick(2);
                     }
@@ -455,7 +455,8 @@ namespace Catch_A_Cold
                 Visible = true;
                 if (Animations.gameMenu == GameMenu.Playing)
                     Animations.gameMenu = GameMenu.Paused;
-                Opening = true;
+                // A panel already fully open stays open instead of growing past MaxOpenAnim.
+                Opening = Frame < MaxOpenAnim;
                 Open = true;
             }
         }

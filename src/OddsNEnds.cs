@@ -193,7 +193,7 @@ namespace Catch_A_Cold
                     // A word is committed at a space, at the end of the text, or just before a
                     // NewLine character. Only committed words count toward aa, so a partial word
                     // spilling past the width is re-read on the next line.
-                    if ((NewLine.HasValue && i == Text.Replace(NewLine.ToString(), "").Length - 1) || (i == Text.Length - 1) || (Text.Substring(i, 1) == " ") || (NewLine.HasValue && i != 0 && i != Text.Length - 1 && Text.Substring(i + 1, 1) == NewLine.ToString()))
+                    if ((NewLine.HasValue && i == Text.Replace(NewLine.ToString(), "").Length - 1) || (i == Text.Length - 1) || (Text.Substring(i, 1) == " ") || (NewLine.HasValue && i != Text.Length - 1 && Text.Substring(i + 1, 1) == NewLine.ToString()))
                     {
                         aa += NewWord.Length;
 
@@ -207,6 +207,14 @@ namespace Catch_A_Cold
                     }
 
                     i++;
+                }
+
+                // A word wider than the whole line is cut at the width, so the next line goes on
+                // after it instead of re-reading it forever.
+                if (DrawString == "" && NewWord != "")
+                {
+                    aa += NewWord.Length;
+                    DrawString = NewWord;
                 }
 
                 // When nothing fitted and no line break is pending, the loop stops. This prevents
@@ -438,18 +446,16 @@ namespace Catch_A_Cold
             {
                 if (x < t.Width - dx)
                     if (c[(x + dx) + y * t.Width].A == 0)
-                        c[(x + dx) + y * t.Width] = new Color((float)FillColor.R, (float)FillColor.G, (float)FillColor.B, (alpha/dx) );
+                        c[(x + dx) + y * t.Width] = new Color(FillColor.R / 255f, FillColor.G / 255f, FillColor.B / 255f, (alpha/dx) );
                 if (x >= dx)
                     if (c[(x - dx) + y * t.Width].A == 0)
-                        c[(x - dx) + y * t.Width] = new Color((float)FillColor.R, (float)FillColor.G, (float)FillColor.B, (alpha / dx));
-                // This row bound uses t.Width, so it only matches the texture's row count for
-                // square textures.
-                if (y < t.Width - dx)
+                        c[(x - dx) + y * t.Width] = new Color(FillColor.R / 255f, FillColor.G / 255f, FillColor.B / 255f, (alpha / dx));
+                if (y < t.Height - dx)
                     if (c[x + (y + dx) * t.Width].A == 0)
-                        c[x + (y + dx) * t.Width] = new Color((float)FillColor.R, (float)FillColor.G, (float)FillColor.B, (alpha / dx));
+                        c[x + (y + dx) * t.Width] = new Color(FillColor.R / 255f, FillColor.G / 255f, FillColor.B / 255f, (alpha / dx));
                 if (y >= dx)
                     if (c[x + (y - dx) * t.Width].A == 0)
-                        c[x + (y - dx) * t.Width] = new Color((float)FillColor.R, (float)FillColor.G, (float)FillColor.B, (alpha / dx));
+                        c[x + (y - dx) * t.Width] = new Color(FillColor.R / 255f, FillColor.G / 255f, FillColor.B / 255f, (alpha / dx));
             }
         }
 

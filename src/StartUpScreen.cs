@@ -137,6 +137,7 @@ namespace Catch_A_Cold
                     ListAwards.Add(award);
                 }
             }
+            sr.Close();
         }
 
         List<Award> Awards = new List<Award>();
@@ -625,9 +626,9 @@ namespace Catch_A_Cold
                             }
                             else if (buttonStrings[currentButton] == "Xbox Live")
                             {
-                                // Keyboard path. Sign-in is checked on pad One while the privilege
-                                // is read from the current player's index.
-                                if (Gamer.SignedInGamers[PlayerIndex.One] == null || !Gamer.SignedInGamers[index].Privileges.AllowOnlineSessions)
+                                // Keyboard path. Sign-in and the privilege are read from the
+                                // current player's index.
+                                if (Gamer.SignedInGamers[index] == null || !Gamer.SignedInGamers[index].Privileges.AllowOnlineSessions)
                                 {
                                     frmOnline.Show();
                                 }
@@ -720,7 +721,7 @@ namespace Catch_A_Cold
                         // ever has fewer than two entries.
                         if (CurrentDifficulty < 1 || CurrentDifficulty < SinglePlayerStrings.Length - 1) MovingDown = true;
                     }
-                    if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingRight && !MovingLeft)
+                    if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingUp && !MovingDown)
                     {
                         MenuSound.Play();
                         // The cursor position is cast straight to SinglePlayerGameType. The order
@@ -755,7 +756,7 @@ namespace Catch_A_Cold
                         {
                             if (CurrentDifficulty < 1 || CurrentDifficulty < SinglePlayerStrings.Length - 1) MovingDown = true;
                         }
-                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingRight && !MovingLeft)
+                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
                             Animations.SinglePlayerGameType = (SinglePlayerGameType)CurrentDifficulty;
@@ -831,7 +832,7 @@ namespace Catch_A_Cold
                         if (CurrentDifficulty < length)
                             MovingDown = true;
                     }
-                    if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingRight && !MovingLeft)
+                    if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingUp && !MovingDown)
                     {
                         MenuSound.Play();
                         // In trial mode only levels 0 and 1 can start. Higher ones open the
@@ -873,7 +874,7 @@ namespace Catch_A_Cold
                             if (CurrentDifficulty < length)
                                 MovingDown = true;
                         }
-                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingRight && !MovingLeft)
+                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
                             if (Guide.IsTrialMode && CurrentDifficulty > 1)
@@ -941,7 +942,7 @@ namespace Catch_A_Cold
                         {
                             if (CurrentDifficulty < 1 || CurrentDifficulty < DifficultyStrings.Length - 1) MovingDown = true;
                         }
-                        if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)index].IsButtonUp(Buttons.A) && PrevGP[(int)index].IsConnected && !MovingRight && !MovingLeft)
+                        if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)index].IsButtonUp(Buttons.A) && PrevGP[(int)index].IsConnected && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
                             // The cursor is cast directly to Difficulty, so DifficultyStrings
@@ -975,7 +976,7 @@ namespace Catch_A_Cold
                         {
                             if (CurrentDifficulty < 1 || CurrentDifficulty < DifficultyStrings.Length - 1) MovingDown = true;
                         }
-                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingRight && !MovingLeft)
+                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
                             Animations.Difficulty = (Difficulty)(CurrentDifficulty);
@@ -1035,7 +1036,7 @@ namespace Catch_A_Cold
                         {
                             if (CurrentDifficulty < DistanceStrings.Length - 1) MovingDown = true;
                         }
-                        if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)index].IsButtonUp(Buttons.A) && PrevGP[(int)index].IsConnected && !MovingRight && !MovingLeft)
+                        if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)index].IsButtonUp(Buttons.A) && PrevGP[(int)index].IsConnected && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
                             // Sprint and Speedy are open in trial mode. Every other distance shows
@@ -1128,7 +1129,7 @@ namespace Catch_A_Cold
                             if (CurrentDifficulty < DistanceStrings.Length - 1) MovingDown = true;
                         }
 
-                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingRight && !MovingLeft)
+                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
                             if (DistanceStrings[CurrentDifficulty] == "Sprint")
@@ -1210,7 +1211,7 @@ namespace Catch_A_Cold
                 {
                     // The lobby status is reset each frame and overwritten once a second gamer is
                     // present.
-                    NetworkStatus = "Waiting for players to join";
+                    NetworkStatus = Animations.networkSession != null ? "Waiting for players to join" : "No network session could be created.";
                     KeyboardState ks = Keyboard.GetState();
                     if (Animations.networkSession != null && Animations.networkSession.AllGamers.Count > 1)
                     {
@@ -1232,7 +1233,6 @@ namespace Catch_A_Cold
                                     // set OnlineReady on a "Ready" segment.
                                     PacketWriter packetWriter = new PacketWriter();
                                     packetWriter.Write("^Ready");
-                                    Animations.networkSession.StartGame();
                                     gamer.SendData(packetWriter, SendDataOptions.Reliable);
                                 }
                             }
@@ -1248,7 +1248,6 @@ namespace Catch_A_Cold
                                 {
                                     PacketWriter packetWriter = new PacketWriter();
                                     packetWriter.Write("^Ready");
-                                    Animations.networkSession.StartGame();
                                     gamer.SendData(packetWriter, SendDataOptions.Reliable);
                                 }
                             }
@@ -1265,6 +1264,11 @@ namespace Catch_A_Cold
                         ShowCreate = false;
                         ShowPlayers = true;
                         Online = false;
+                        if (Animations.networkSession != null)
+                        {
+                            Animations.networkSession.Dispose();
+                            Animations.networkSession = null;
+                        }
                     }
                     if (ks.IsKeyDown(Keys.Escape) && PrevKS.IsKeyUp(Keys.Escape))
                     {
@@ -1275,10 +1279,15 @@ namespace Catch_A_Cold
                         ShowCreate = false;
                         ShowPlayers = true;
                         Online = false;
+                        if (Animations.networkSession != null)
+                        {
+                            Animations.networkSession.Dispose();
+                            Animations.networkSession = null;
+                        }
                     }
                     // Host side of the handshake. A remote "PlayerColor" packet records the
                     // joiner's colour under its player id and immediately answers with Ready.
-                    if (!Animations.UseSockets)
+                    if (!Animations.UseSockets && Animations.networkSession != null)
                     {
                         foreach (LocalNetworkGamer gamer in Animations.networkSession.LocalGamers)
                         {
@@ -1457,7 +1466,7 @@ namespace Catch_A_Cold
                     {
                         if (CurrentDifficulty < ColorStrings.Length - 1) MovingDown = true;
                     }
-                    if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingRight && !MovingLeft)
+                    if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingUp && !MovingDown)
                     {
                         MenuSound.Play();
                         if (CurrentDifficulty != 0)
@@ -1546,7 +1555,7 @@ namespace Catch_A_Cold
                         {
                             if (CurrentDifficulty < ColorStrings.Length - 1) MovingDown = true;
                         }
-                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingRight && !MovingLeft)
+                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
                             if (CurrentDifficulty != 0)
@@ -1652,7 +1661,7 @@ namespace Catch_A_Cold
                     {
                         if (CurrentDifficulty < OnlineStrings.Length - 1) MovingDown = true;
                     }
-                    if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingRight && !MovingLeft)
+                    if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingUp && !MovingDown)
                     {
                         MenuSound.Play();
                         // Entry 0 is "Join Game" and entry 1 is "Create Game". Both go through
@@ -1703,7 +1712,7 @@ namespace Catch_A_Cold
                         {
                             if (CurrentDifficulty < OnlineStrings.Length - 1) MovingDown = true;
                         }
-                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingRight && !MovingLeft)
+                        if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
                             if (CurrentDifficulty == 0)
@@ -2430,8 +2439,8 @@ namespace Catch_A_Cold
                 else if (Credits)
                 {
                     string readContent = "Go Back";
-                    spriteBatch.Draw(Animations.ButtonB, new Vector2(view.TitleSafeArea.Y + view.TitleSafeArea.Height - 10 - Animations.ButtonB.Height, view.Width / 2 - Animations.ButtonB.Width / 2 - MessageFont.MeasureString(readContent).X / 2), Color.White);
-                    spriteBatch.DrawString(MessageFont, readContent, new Vector2(view.TitleSafeArea.Y + view.TitleSafeArea.Height - 10 - Animations.ButtonB.Height + MessageFont.MeasureString(readContent).Y / 2, view.Width / 2 + Animations.ButtonB.Width / 2 - MessageFont.MeasureString(readContent).X / 2), Color.Red);
+                    spriteBatch.Draw(Animations.ButtonB, new Vector2(view.Width / 2 - Animations.ButtonB.Width / 2 - MessageFont.MeasureString(readContent).X / 2, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 10 - Animations.ButtonB.Height), Color.White);
+                    spriteBatch.DrawString(MessageFont, readContent, new Vector2(view.Width / 2 + Animations.ButtonB.Width / 2 - MessageFont.MeasureString(readContent).X / 2, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 10 - Animations.ButtonB.Height + MessageFont.MeasureString(readContent).Y / 2), Color.Red);
                     string[] text = new string[100];
                     int z = 0;
                     text[z] = "Lead Developer/Programmer:"; z++;
@@ -2583,8 +2592,14 @@ namespace Catch_A_Cold
                 }
                 catch
                 {
-                    if (Animations.networkSession != null) Animations.networkSession.Dispose();
-                    continue;
+                    // It retries only when a joined session failed afterwards; a search or join
+                    // that throws ends the loop with no session.
+                    if (Animations.networkSession != null)
+                    {
+                        Animations.networkSession.Dispose();
+                        Animations.networkSession = null;
+                        continue;
+                    }
                 }
                 break;
             }
@@ -2614,11 +2629,12 @@ namespace Catch_A_Cold
                 }
                 catch
                 {
-                    // It retries only when a session object exists. If creation threw before
-                    // assignment, the loop ends with no new session.
+                    // It retries once an old session is disposed. If creation throws with none
+                    // left, the loop ends with no session and the lobby says so.
                     if (Animations.networkSession != null)
                     {
                         Animations.networkSession.Dispose();
+                        Animations.networkSession = null;
                         continue;
                     }
                 }

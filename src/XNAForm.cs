@@ -54,8 +54,8 @@ namespace Catch_A_Cold
                 {
                     ClickTimer = 0;
                     bool hasSelected = false;
-                    // Loops until some button is focused; if the form holds no XNAButton, this
-                    // never ends.
+                    // Loops until some button is focused, or until a form with no XNAButton has
+                    // been searched once.
                     while (!hasSelected)
                     {
                         bool goingDown = false;
@@ -89,6 +89,7 @@ namespace Catch_A_Cold
                                     break;
                                 }
                             }
+                            hasSelected = true;
                         }
                     }
                 }
@@ -132,6 +133,7 @@ namespace Catch_A_Cold
                                     break;
                                 }
                             }
+                            hasSelected = true;
                         }
                     }
                 }
@@ -155,8 +157,7 @@ namespace Catch_A_Cold
         {
             if (Visible)
             {
-                // Uses ParentPos as left by an earlier draw, since this override never assigns it
-                // from parentPos.
+                ParentPos = parentPos.HasValue ? parentPos.Value : Vector2.Zero;
                 sb.Draw(Image, new Rectangle((int)(Position.X + ParentPos.X), (int)(Position.Y + ParentPos.Y), (int)Size.X, (int)Size.Y), Color.White);
                 if (sf != null && Text != null)
                 {
@@ -164,8 +165,8 @@ namespace Catch_A_Cold
                 }
                 foreach (XNAControl c in Controls.ToArray())
                 {
-                    // Children get the form's own position as their offset.
-                    c.Draw(sb, new Vector2(Position.X, Position.Y));
+                    // Children get the form's own drawn position as their offset.
+                    c.Draw(sb, new Vector2(Position.X + ParentPos.X, Position.Y + ParentPos.Y));
                 }
             }
         }

@@ -36,7 +36,7 @@ namespace Catch_A_Cold
                 {
                     OddsNEnds.WordWrap(sf, sb, Text, new Rectangle((int)(Position.X + ParentPos.X), (int)(Position.Y + ParentPos.Y), (int)Size.X, (int)Size.Y), 0, 0, FontColor, newline);
                 }
-                else
+                else if (sf != null && Text != null)
                 {
                     // Unwrapped text is left-aligned and centred vertically.
                     sb.DrawString(sf, Text, new Vector2(Position.X + ParentPos.X, Position.Y + ParentPos.Y + Size.Y / 2 - sf.MeasureString(Text).Y / 2), FontColor);

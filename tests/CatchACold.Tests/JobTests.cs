@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -176,6 +178,42 @@ namespace Catch_A_Cold.Tests
                     Play.Frames(game, 1);
                 Assert.Equal(2, Play.Field<int>(Stage, "Players"));
             }
+        }
+
+        [Fact]
+        public void XboxLiveHostWhoseSessionCannotBeCreatedSaysSoInTheLobby()
+        {
+            Guide.IsTrialMode = false;
+            TcpListener taken = new TcpListener(IPAddress.Loopback, 39390);
+            taken.Start();
+            try
+            {
+                ToCarousel();
+                Choose(4);
+                Choose(1);
+                Play.Press(game, Keys.Enter);
+                Play.Press(game, Keys.Enter);
+                Play.Press(game, Keys.Enter);
+                Assert.True(Flag("ShowCreate"));
+                Assert.Null(Animations.networkSession);
+                Assert.Equal("No network session could be created.", Play.Field<string>(Start, "NetworkStatus"));
+            }
+            finally
+            {
+                taken.Stop();
+            }
+        }
+
+        [Fact]
+        public void XboxLiveWithNoProfileOnThePlayersPadAsksForOne()
+        {
+            Guide.IsTrialMode = false;
+            ToCarousel();
+            Animations.playerIndex[0] = PlayerIndex.Three;
+            Choose(4);
+            Assert.True(Play.Field<AmoebaForm>(Start, "frmOnline").Visible);
+            Assert.False(Flag("ShowOnline"));
+            Animations.playerIndex[0] = PlayerIndex.One;
         }
 
         [Fact]

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
 
@@ -87,6 +89,10 @@ namespace Catch_A_Cold.Tests
             Assert.Equal(1, OddsNEnds.WordWrap(font, batch, "alpha", new Rectangle(0, 0, 500, 100), 0, 0, Color.White, null));
             Assert.Equal(2, OddsNEnds.WordWrap(font, batch, "alpha beta gamma", new Rectangle(0, 0, width, 100), 0, 0, Color.White, null));
             Assert.Equal(2, OddsNEnds.WordWrap(font, batch, "alpha|beta", new Rectangle(0, 0, 500, 100), 0, 0, Color.White, '|'));
+            // A word wider than the rectangle is cut over several lines instead of re-read forever.
+            Task<int> longWord = Task.Run(() => OddsNEnds.WordWrap(font, batch, "abcdefghijklmnopqrstuvwxyz", new Rectangle(0, 0, (int)font.MeasureString("abcdef").X, 100), 0, 0, Color.White, null));
+            Assert.True(longWord.Wait(5000));
+            Assert.True(longWord.Result > 1);
             batch.End();
 
             Assert.Equal(new List<string> { "alpha beta ", "gamma" }, AmoebaForm.WordWrap(font, "alpha beta gamma", width));
@@ -94,6 +100,21 @@ namespace Catch_A_Cold.Tests
             Assert.True(cut.Count > 1);
             Assert.Equal("abcdefghijklmnopqrstuvwxyz", string.Concat(cut));
             Assert.Empty(AmoebaForm.WordWrap(font, "", 100));
+        }
+
+        [Fact]
+        public void APanelShownAgainOnceOpenStaysAtFullSize()
+        {
+            Play.Frames(game, 1);
+            AmoebaForm form = new AmoebaForm(Device, "Paused", new Vector2(200, 100), false, game.Content.Load<SpriteFont>("Kootenay"));
+            form.Show();
+            for (int i = 0; i < 8; i++)
+                form.Update(new GamePadState(), new KeyboardState());
+            Rectangle open = form.Rect;
+            form.Show();
+            form.Update(new GamePadState(), new KeyboardState());
+            Assert.False(Play.Field<bool>(form, "Opening"));
+            Assert.Equal(open, form.Rect);
         }
 
         [Fact]
