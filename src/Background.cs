@@ -53,8 +53,8 @@ namespace Catch_A_Cold
                             destination[(xx - x * TextureWidth) + (TextureHeight - 1 - (yy - y * TextureHeight)) * TextureWidth] = source[xx + yy * TotalWidth];
 
                     // Tiles are stored row by row from the source texture.
-                    TextureTop[x + y * TotalWidth / TextureWidth] = new Texture2D(graphics, TextureWidth, TextureHeight);
-                    TextureTop[x + y * TotalWidth / TextureWidth].SetData<int>(destination);
+                    TextureTop[x + y * (TotalWidth / TextureWidth)] = new Texture2D(graphics, TextureWidth, TextureHeight);
+                    TextureTop[x + y * (TotalWidth / TextureWidth)].SetData<int>(destination);
                 }
 
             for (int y = 0; y < TotalHeight / TextureHeight; y++)
@@ -65,8 +65,8 @@ namespace Catch_A_Cold
                         for (int yy = y * TextureHeight; yy < y * TextureHeight + TextureHeight; yy++)
                             destination[(xx - x * TextureWidth) + ((yy - y * TextureHeight)) * TextureWidth] = source[xx + yy * TotalWidth];
 
-                    TextureBottom[x + y * TotalWidth / TextureWidth] = new Texture2D(graphics, TextureWidth, TextureHeight);
-                    TextureBottom[x + y * TotalWidth / TextureWidth].SetData<int>(destination);
+                    TextureBottom[x + y * (TotalWidth / TextureWidth)] = new Texture2D(graphics, TextureWidth, TextureHeight);
+                    TextureBottom[x + y * (TotalWidth / TextureWidth)].SetData<int>(destination);
                 }
 
             Top = TextureTop[0];
@@ -132,7 +132,7 @@ namespace Catch_A_Cold
                 if (i >= 0 && i < TextureTop.Length)
                     j = i;
                 else if (i < 0)
-                    j = TextureTop.Length - 1;
+                    j = i + TextureTop.Length;
                 else
                     j -= TextureTop.Length;
                 sb.Draw(

@@ -57,6 +57,7 @@ namespace Catch_A_Cold
     private GraphicsDevice graphics;
     public int MaxLife = 130;
     public float BallSize = .06f;
+    static Random rand = new Random();
     private int life;
     public int Life {
       get { return life; }
@@ -73,15 +74,14 @@ namespace Catch_A_Cold
     public Ball(float radius, float angle, float ZDepth, Color c, Texture2D ball, Effect e)
     {
       position.Z = ZDepth;
-      // Angle is set while Radius is still 0, so the first position is just (-BallSize,
-      // -BallSize). Radius is only stored at the end of this constructor.
+      // Radius is stored before Angle, so the first position already lies on the circle.
+      Radius = radius;
       Angle = angle;
       color = c;
       BallTexture = ball;
       effect = e;
       graphics = ball.GraphicsDevice;
-      // Seeding from TickCount means balls made within the same tick get the same Direction.
-      Random rand = new Random(Environment.TickCount);
+      // One generator for all balls, so balls made within the same tick still turn either way.
       int random = rand.Next(0, 2);
       if (random == 0)
         Direction = 1;
@@ -107,7 +107,6 @@ namespace Catch_A_Cold
       vertices[3].Color = color;
 
       VD = VertexPositionColorTexture.VertexDeclaration;
-      Radius = radius;
     }
     public Ball(Vector3 position, Color c, Texture2D ball, Effect e)
     {
@@ -116,7 +115,6 @@ namespace Catch_A_Cold
       BallTexture = ball;
       effect = e;
       graphics = ball.GraphicsDevice;
-      Random rand = new Random(Environment.TickCount);
       int random = rand.Next(0, 2);
       if (random == 0)
         Direction = 1;

@@ -49,7 +49,8 @@ namespace Catch_A_Cold
                 if (displayCount > count)
                     displayCount = count;
                 // Rebuilds the texture every frame while the level is still easing, and again when
-                // the easing stops.
+                // the easing stops. The texture it replaces is released.
+                Texture.Dispose();
                 Texture = GenerateMeter(Texture.Height);
             }
 
@@ -66,7 +67,7 @@ namespace Catch_A_Cold
             else
                 dG = 11;
 
-            if (StartColor.G < 128)
+            if (StartColor.B < 128)
                 dB = (int)(11f * (StartColor.B / 128f));
             else
                 dB = 11;
@@ -74,7 +75,7 @@ namespace Catch_A_Cold
             // channel reaches 128 or below, where it resets to StartColor.
             if (brighten)
             {
-                FillColor = new Color(((FillColor.R + dR) / 256f), (FillColor.G + dG) / 255f, (FillColor.B + dB) / 255f, 1);
+                FillColor = new Color(((FillColor.R + dR) / 255f), (FillColor.G + dG) / 255f, (FillColor.B + dB) / 255f, 1);
                 if (FillColor.R >= 255 || FillColor.G >= 255 || FillColor.B >= 255)
                 {
                     brighten = false;
@@ -83,12 +84,12 @@ namespace Catch_A_Cold
             }
             else if (darken)
             {
-                FillColor = new Color(((FillColor.R - dR) / 256f), (FillColor.G - dG) / 255f, (FillColor.B - dB) / 255f, 1);
+                FillColor = new Color(((FillColor.R - dR) / 255f), (FillColor.G - dG) / 255f, (FillColor.B - dB) / 255f, 1);
                 if (FillColor.R <= (128) || FillColor.G <= (128) || FillColor.B <= (128))
                 {
                     FillColor = StartColor;
                     brighten = false;
-                    darken = true;
+                    darken = false;
                 }
             }
             Viewport viewport = graphics.Viewport;
@@ -217,13 +218,13 @@ namespace Catch_A_Cold
             else
                 dG = 11;
 
-            if (StartColor.G < 128)
+            if (StartColor.B < 128)
                 dB = (int)(11f * (StartColor.B / 128f));
             else
                 dB = 11;
             if (brighten)
             {
-                FillColor = new Color(((FillColor.R + dR) / 256f), (FillColor.G + dG) / 255f, (FillColor.B + dB) / 255f, 1);
+                FillColor = new Color(((FillColor.R + dR) / 255f), (FillColor.G + dG) / 255f, (FillColor.B + dB) / 255f, 1);
                 if (FillColor.R >= 255 || FillColor.G >= 255 || FillColor.B >= 255)
                 {
                     brighten = false;
@@ -232,12 +233,12 @@ namespace Catch_A_Cold
             }
             else if (darken)
             {
-                FillColor = new Color(((FillColor.R - dR) / 256f), (FillColor.G - dG) / 255f, (FillColor.B - dB) / 255f, 1);
+                FillColor = new Color(((FillColor.R - dR) / 255f), (FillColor.G - dG) / 255f, (FillColor.B - dB) / 255f, 1);
                 if (FillColor.R <= (128) || FillColor.G <= (128) || FillColor.B <= (128))
                 {
                     FillColor = StartColor;
                     brighten = false;
-                    darken = true;
+                    darken = false;
                 }
             }
             Viewport viewport = sb.GraphicsDevice.Viewport;

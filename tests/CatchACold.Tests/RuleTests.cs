@@ -136,13 +136,24 @@ namespace Catch_A_Cold.Tests
             Meter meter = new Meter(Device, Color.Red);
             SpriteBatch batch = new SpriteBatch(Device);
             meter.Count = 100;
+            Texture2D first = meter.Texture;
             batch.Begin();
             meter.Draw(batch);
             Assert.Equal(5f, Play.Field<float>(meter, "displayCount"), 3);
+            Assert.True(first.IsDisposed);
             for (int i = 0; i < 200; i++)
                 meter.Draw(batch);
             batch.End();
             Assert.Equal(100f, Play.Field<float>(meter, "displayCount"), 3);
+        }
+
+        [Fact]
+        public void ALoadingScreenBallStartsOnItsCircle()
+        {
+            Play.Frames(game, 1);
+            Ball ball = new Ball(0.8f, 0f, 5f, Color.White, Solid(4, 255), game.Content.Load<Effect>("Particle"));
+            Assert.Equal(0.8f - ball.BallSize, ball.Position.Y, 4);
+            Assert.Equal(-ball.BallSize, ball.Position.X, 4);
         }
 
         [Fact]
