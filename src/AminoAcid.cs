@@ -19,8 +19,8 @@ namespace Catch_A_Cold
         {
             get
             {
-                // The box is anchored at the top-left Position, while Draw centres the sprite
-                // there.
+                // X and Y are Position, the centre Draw puts the sprite on, which is how
+                // IsColiidingPerPixel reads a rectangle.
                 return new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale));
             }
         }

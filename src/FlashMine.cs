@@ -99,7 +99,7 @@ namespace Catch_A_Cold
         public void Draw(SpriteBatch sb, Vector2 Offset)
         {
             // Origin is the texture centre so rotation spins in place; Position is therefore the
-            // centre when drawn, though CollideRect treats it as the top-left.
+            // centre when drawn, as it is in CollideRect.
             sb.Draw(Texture, new Rectangle((int)(Position.X - Offset.X), (int)(Position.Y - Offset.Y), (int)(Texture.Width * Scale), (int)(Texture.Height * Scale)), null, Color.White, Rotation, new Vector2(Texture.Width / 2, Texture.Height / 2), SpriteEffects.None, 0);
         }
 

@@ -89,9 +89,8 @@ namespace Catch_A_Cold
                     TopSpeedThisDeath = 0;
                     this.Immunity = DeathImmunity;
                     // Respawn delay grows with PositionFromLast: at 2 places from last the wait is
-                    // 60 * 2 = 120 updates; at 0 it is zero, and because Update only respawns when
-                    // the countdown hits exactly zero after decrementing, a zero start never
-                    // triggers a respawn.
+                    // 60 * 2 = 120 updates; at 0 it is zero, and the germ respawns on the next
+                    // update.
                     this.RespawnTime = DeathPenalty * this.PositionFromLast;
                     this.TimeTilRespawn = DeathPenalty * this.PositionFromLast;
                     LoseString = LoseStrings[random.Next(0, LoseStrings.Length)];
@@ -471,7 +470,7 @@ namespace Catch_A_Cold
                 if (Speed < 2)
                     Speed = 2;
                 TimeTilRespawn--;
-                if (TimeTilRespawn == 0)
+                if (TimeTilRespawn <= 0)
                 {
                     GameOver = false;
                     Power = 0;
@@ -684,8 +683,8 @@ namespace Catch_A_Cold
                     else
                         info[(int)x - (int)(ellipseRadx - 1 - innerEllipseRadx)].Low = (int)y;
                     data[(int)x + (int)(y * tex[i].Width)] = col;
-                    if (q >= 1)
-                        if (data[(int)x + (int)(((int)q - 1)) * tex[i].Width] == default(Color))
+                    if (y >= 1)
+                        if (data[(int)x + (int)((int)(y) - 1) * tex[i].Width] == default(Color))
                             data[(int)x + (int)(y - 1) * tex[i].Width] = col;
                     if (data[(int)x + (int)((int)(y) + 1) * tex[i].Width] == default(Color))
                         data[(int)x + (int)(y + 1) * tex[i].Width] = col;

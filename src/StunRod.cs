@@ -110,7 +110,7 @@ namespace Catch_A_Cold
           for (int i = size / 2 + j + 1; i < size / 2 - j - 1; i++)
           {
             float a1 = 1 - (float)Math.Abs((size / 2) - i) / (float)(circleSize / 2);
-            colorData[x + i * texture.Width] = new Color(c.A / 255f, c.G / 255f, c.B / 255f, a1);
+            colorData[x + i * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, a1);
           }
           x = (int)Math.Sqrt(Math.Pow(circleSize / 2, 2) - Math.Pow(j, 2)) / 2;
           // For size 32 and j = 0, x = 32 - (2 - 2 + 1) - 1 = 30.
@@ -122,7 +122,7 @@ namespace Catch_A_Cold
           for (int i = size / 2 + j + 1; i < size / 2 - j - 1; i++)
           {
             float a1 = 1 - (float)Math.Abs((size / 2) - i) / (float)(circleSize / 2);
-            colorData[x + i * texture.Width] = new Color(c.A / 255f, c.G / 255f, c.B / 255f, a1);
+            colorData[x + i * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, a1);
           }
         }
 
@@ -133,17 +133,17 @@ namespace Catch_A_Cold
           // 32 these are 22 and 13.
           Vector3 y3 = new Vector3(size / 2 + circleSize / 2 - 2, size / 2 - circleSize / 2 + 1, 0);
           colorData[x + (int)y3.X * texture.Width] = c;
-          colorData[x + (int)(y3.X - 1) * texture.Width] = new Color(c.A / 255f, c.G / 255f, c.B / 255f, .5f);
-          colorData[x + (int)(y3.X + 1) * texture.Width] = new Color(c.A / 255f, c.G / 255f, c.B / 255f, .5f);
+          colorData[x + (int)(y3.X - 1) * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, .5f);
+          colorData[x + (int)(y3.X + 1) * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, .5f);
 
           colorData[x + (int)y3.Y * texture.Width] = c;
-          colorData[x + (int)(y3.Y - 1) * texture.Width] = new Color(c.A / 255f, c.G / 255f, c.B / 255f, .5f);
-          colorData[x + (int)(y3.Y + 1) * texture.Width] = new Color(c.A / 255f, c.G / 255f, c.B / 255f, .5f);
+          colorData[x + (int)(y3.Y - 1) * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, .5f);
+          colorData[x + (int)(y3.Y + 1) * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, .5f);
           //anti-alias and gradient
           for (int i = (int)y3.Y + 2; i <= (int)y3.X - 2; i++)
           {
             float a1 = 1 - (float)Math.Abs((size / 2) - i) / (float)(circleSize / 2);
-            colorData[x + (i + 1) * texture.Width] = new Color(c.A / 255f, c.G / 255f, c.B / 255f, a1);
+            colorData[x + i * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, a1);
           }
         }
 

@@ -41,8 +41,8 @@ namespace Catch_A_Cold
         {
             get
             {
-                // The hit box starts at Position, while Draw centres the sprite on Position, so
-                // the box reaches to the lower right of the drawn image.
+                // X and Y are Position, the centre Draw puts the sprite on, which is how
+                // IsColiidingPerPixel reads a rectangle.
                 return new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale));
             }
         }

@@ -7,8 +7,8 @@ namespace Catch_A_Cold
   class Trinity : GameObject
   {
     /// <summary>
-    /// The rectangle starts at Position, while Draw centres the sprite on Position through its
-    /// origin, so the hit box is shifted by half a scaled size.
+    /// X and Y are Position, the centre Draw puts the sprite on through its origin, which is how
+    /// IsColiidingPerPixel reads a rectangle.
     /// </summary>
     public Rectangle CollideRect { get { return new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale)); } }
     public static Texture2D Texture;

@@ -109,16 +109,17 @@ namespace Catch_A_Cold
                 // Nine dots are placed every 40 degrees on two rings.
                 for (int tp = 0; tp < 360;tp+=40)
                 {
-                    // With size 16 the outer radius falls from 7 at k = 0 to 0 at k = 29: 7 * (1 -
+                    // With size 16 the outer radius falls from 6 at k = 0 to 0 at k = 29: 6 * (1 -
                     // k / 30), truncated.
-                    int radius = (int)((size / 2 - 1) * (1 - ((float)k / (float)Anim.Length)));
+                    int radius = (int)((size / 2 - 2) * (1 - ((float)k / (float)Anim.Length)));
                     int radius2 = radius - (size / 4);
                     if (radius2 < 0)
-                        radius2 += (size / 2);
+                        radius2 += (size / 2 - 2);
                     int x = (int)(Math.Cos((tp * Math.PI) / 180.0) * radius);
                     int y = (int)(Math.Sin((tp * Math.PI) / 180.0) * radius);
                     // Each dot is a plus shape of five pixels, which needs radius + 1 to stay
-                    // inside the frame; the largest radius 7 plus 1 touches the edge pixel at 15.
+                    // inside the frame; the centre 8 plus the largest radius 6 plus 1 is the edge
+                    // pixel at 15.
                     Col[x + (size / 2) + (y + (size / 2)) * tex.Width] = back;
                     Col[x + 1 + (size / 2) + (y + (size / 2)) * tex.Width] = new Color(back.R / 255.0f, back.G / 255.0f, back.B / 255.0f, 1.0f);
                     Col[x - 1 + (size / 2) + (y + (size / 2)) * tex.Width] = new Color(back.R / 255.0f, back.G / 255.0f, back.B / 255.0f, 1.0f);

@@ -14,9 +14,8 @@ namespace Catch_A_Cold
         {
             get
             {
-                // The rectangle starts at Position, the top-left corner, while Draw centres the
-                // sprite on Position, so the hit box sits offset down and right by half the drawn
-                // size.
+                // X and Y are Position, the centre Draw puts the sprite on, which is how
+                // IsColiidingPerPixel reads a rectangle.
                 return new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale));
             }
         }
@@ -132,10 +131,9 @@ namespace Catch_A_Cold
 
                     for (int b = 0; b < 4; b++)
                     {
-                        // This gives a soft 4-pixel rim: the alpha is 1.2, 0.7 and 1.2 across b =
-                        // 0..2. Math.Abs of an int divided by 2 is integer division, so b = 1 and
-                        // b = 3 both give 0.7.
-                        float bright = (1.2f - System.Math.Abs(b - 2) / 2);
+                        // This gives a soft 4-pixel rim: the alpha is 0.2, 0.7, 1.2 and 0.7 across
+                        // b = 0..3.
+                        float bright = (1.2f - System.Math.Abs(b - 2) / 2f);
                         pass = (int)(Math.Sin(rad - Math.PI / 2) * DistanceMultiplier);
                         dual.Low = (int)-(Math.Cos(rad - Math.PI / 2) * DistanceMultiplier);
                         dual.High = (int)(Math.Cos(rad - Math.PI / 2) * DistanceMultiplier);
