@@ -59,6 +59,7 @@ namespace Catch_A_Cold
                     Awards.Add(a);
                 }
             }
+            readAwardsStreamReader.Close();
         }
     }
 }

@@ -178,7 +178,7 @@ namespace Catch_A_Cold
                 (float)random.Next
                 (
                     viewport.TitleSafeArea.Y + background.Top.Height + 32,
-                    viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height - (background.Top.Height - 32)
+                    viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height - (background.Top.Height + 32)
                 )
             );
             // Mines in the lower half of the safe area are created reflected. The flag is sent
@@ -261,6 +261,7 @@ namespace Catch_A_Cold
 
                         //WBC
                         else if (Param[1].StartsWith("WBC"))
+                        {
                             foreach (WhiteBloodCell wbc in WBC)
                                 if (wbc.ID == Convert.ToInt32(Param[2]))
                                 {
@@ -269,6 +270,7 @@ namespace Catch_A_Cold
                                     wbc.Frozen = true;
                                     wbc.Velocity = Vector2.Zero;
                                 }
+                        }
 
                         //Trinity
                         else if (Param[1].StartsWith("Trinity"))

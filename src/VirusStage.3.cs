@@ -1503,8 +1503,8 @@ namespace Catch_A_Cold
                                                         // one based on the player's speed. Abs on the cosine
                                                         // keeps them moving forward.
                                                         newbullet.Velocity = new Vector2(50 * (float)Math.Abs(Math.Cos(this.Player[i].Rotation)), 50 * (float)Math.Sin(this.Player[i].Rotation));
-                                                        newbullet.Position = this.Player[i].Offset + this.Player[i].Position + new Vector2(this.Player[i].Rect.X * (float)Math.Cos(this.Player[i].Rotation),
-                                                            this.Player[i].Rect.X * (float)Math.Sin(this.Player[i].Rotation));
+                                                        newbullet.Position = this.Player[i].Offset + this.Player[i].Position + new Vector2(this.Player[i].Rect.Width / 2 * (float)Math.Cos(this.Player[i].Rotation),
+                                                            this.Player[i].Rect.Width / 2 * (float)Math.Sin(this.Player[i].Rotation));
                                                         newbullet.Rotation = this.Player[i].Rotation;
 
                                                         Bullets.Add(newbullet);

@@ -156,8 +156,8 @@ namespace Catch_A_Cold
                 for (int j = 0; j < Players; j++)
                 {
                     // Record and award bookkeeping runs only while Saved is false. Saved is set
-                    // further down, which stops this block from running again for later players
-                    // and later frames.
+                    // further down after the last player, which stops this block from running
+                    // again in later frames.
                     if (!Saved)
                     {
                         for (int i = 0; i < playerData.Length; i++)
@@ -306,11 +306,12 @@ namespace Catch_A_Cold
                             playerData[j] = Awarded(playerData[j], "Decimeter");
                         if (playerData[j].DistanceTravelled > 1000000000)
                             playerData[j] = Awarded(playerData[j], "Meter");
-                        // Saved becomes true after the first save, so Game1.Save runs once per
-                        // results screen.
+                        // Saved becomes true with the last player's save, so Game1.Save runs once
+                        // for each player on a results screen.
                         if (Saved == false)
                         {
-                            Saved = true;
+                            if (j == Players - 1)
+                                Saved = true;
                             Game1.Save(playerData[j], j);
                         }
                     }

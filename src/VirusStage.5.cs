@@ -53,6 +53,7 @@ namespace Catch_A_Cold
                         }
                     }
                 }
+                awardReader.Close();
             }
             if (!playerData.Awards[i].Achieved)
             {

@@ -629,7 +629,7 @@ namespace Catch_A_Cold
                 if (Player[i].PowerMeter == null)
                 {
                     Player[i].PowerMeter = new Meter(Game.GraphicsDevice, new Color(0F, 0.25F, 0.5F, 1F));
-                    Player[i].PowerMeter.Position = new Vector2(view.X + view.TitleSafeArea.Width - 10 - Player[i].RBCMeter.Texture.Width * 2 * Player[i].RBCMeter.Scale * Player[i].RBCMeter.Scale - Player[i].RBCMeter.Texture.Width * 2 * Player[i].PowerMeter.Scale, view.Height / 2 - Player[i].RBCMeter.Texture.Height / 2 * Player[i].PowerMeter.Scale);
+                    Player[i].PowerMeter.Position = new Vector2(view.X + view.TitleSafeArea.Width - 10 - Player[i].RBCMeter.Texture.Width * 2 * Player[i].RBCMeter.Scale - Player[i].RBCMeter.Texture.Width * 2 * Player[i].PowerMeter.Scale, view.Height / 2 - Player[i].RBCMeter.Texture.Height / 2 * Player[i].PowerMeter.Scale);
                 }
             }
             loadPercent += 8;

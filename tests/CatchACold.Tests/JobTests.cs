@@ -147,6 +147,8 @@ namespace Catch_A_Cold.Tests
             ThroughResultsToMenu(1);
             Assert.True(Start.playerData[0].Awards.Single(a => a.Title == "Lonely").Achieved);
             Assert.InRange(Start.playerData[0].SecondsPlayed, 90, 150);
+            Assert.Equal(1, Start.playerData[1].Wins);
+            Assert.True(Start.playerData[1].Awards.Single(a => a.Title == "Victor").Achieved);
         }
 
         [Fact]

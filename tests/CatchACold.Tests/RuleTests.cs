@@ -239,6 +239,15 @@ namespace Catch_A_Cold.Tests
         }
 
         [Fact]
+        public void APowerUpTakenOnTheOtherConsoleIsAppliedToItsPlayer()
+        {
+            GeneratedVirus virus = StartSinglePlayer(SinglePlayerGameType.SizeMatters, SinglePlayerLevel.I, new Player(new Random(), null));
+            Stage.ReadNetworkData("^P*Vacuum*0", 0);
+            Assert.True(virus.Vacuuming);
+            Assert.True(virus.VacuumUsed);
+        }
+
+        [Fact]
         public void LeavingTheVesselEndsTheLifeAndCountsAsAWallHit()
         {
             GeneratedVirus virus = StartSinglePlayer(SinglePlayerGameType.SizeMatters, SinglePlayerLevel.I, new Player(new Random(), null));
