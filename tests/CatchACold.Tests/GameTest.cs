@@ -26,6 +26,7 @@ namespace Catch_A_Cold.Tests
             Environment.SetEnvironmentVariable("CATCHACOLD_SAVE_ROOT", saveRoot);
             Guide.IsTrialMode = true;
             Animations.SessionEnded = false;
+            Animations.playerIndex[0] = PlayerIndex.One;
             NewGame();
         }
 

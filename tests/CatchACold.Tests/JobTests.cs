@@ -215,7 +215,6 @@ namespace Catch_A_Cold.Tests
             Choose(4);
             Assert.True(Play.Field<AmoebaForm>(Start, "frmOnline").Visible);
             Assert.False(Flag("ShowOnline"));
-            Animations.playerIndex[0] = PlayerIndex.One;
         }
 
         [Fact]
