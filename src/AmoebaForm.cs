@@ -258,7 +258,7 @@ namespace Catch_A_Cold
             this.currentFont = sf;
             // The wrap width leaves room for the border on both sides, which is 40 px at the
             // default border of 10.
-            this.Lines = WordWrap(currentFont,Text,(int)Size.X - (int)boarderWidth*4);
+            this.Lines = WordWrap(currentFont,Text,(int)Size.X - boarderWidth * 4);
             if (autoSizeY)
             {
                 // Height is line count times the first line's height plus 1, plus the borders,
@@ -396,26 +396,26 @@ namespace Catch_A_Cold
                 {
                     // Border alpha peaks mid-band: with border 10, row 0 is 0, row 5 is 1 and row
                     // 9 is 0.2.
-                    c[i + j * Texture.Width] = new Color((float)(FillColor1.R), (float)(FillColor1.G), (float)(FillColor1.B), (1 - (float)Math.Abs(j - boarderWidth / 2) / (float)(boarderWidth / 2)));
-                    c[i + (h - j - 1) * Texture.Width] = new Color((float)(FillColor1.R), (float)(FillColor1.G), (float)(FillColor1.B), (1 - (float)Math.Abs(j - boarderWidth / 2) / (float)(boarderWidth / 2)));
+                    c[i + j * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(j - boarderWidth / 2) / (float)(boarderWidth / 2)));
+                    c[i + (h - j - 1) * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(j - boarderWidth / 2) / (float)(boarderWidth / 2)));
                 }
             }
             for (int i = 0; i < boarderWidth; i++)
             {
                 // Side columns start at row i and stop before h − i, so they do not overwrite the
                 // top and bottom rows.
-                for (int j = (int)i; j < h - i; j++)
+                for (int j = i; j < h - i; j++)
                 {
-                    c[i + j * Texture.Width] = new Color((float)(FillColor1.R), (float)(FillColor1.G), (float)(FillColor1.B), (1 - (float)Math.Abs(i - boarderWidth / 2) / (float)(boarderWidth / 2)));
-                    c[(int)(w - i - 1) + j * Texture.Width] = new Color((float)(FillColor1.R), (float)(FillColor1.G), (float)(FillColor1.B), (1 - (float)Math.Abs(i - boarderWidth / 2) / (float)(boarderWidth / 2)));
+                    c[i + j * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(i - boarderWidth / 2) / (float)(boarderWidth / 2)));
+                    c[w - i - 1 + j * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(i - boarderWidth / 2) / (float)(boarderWidth / 2)));
                 }
             }
-            for (int j = (int)boarderWidth; j < h - boarderWidth; j++)
+            for (int j = boarderWidth; j < h - boarderWidth; j++)
             {
-                for (int i = (int)boarderWidth; i < w - boarderWidth; i++)
+                for (int i = boarderWidth; i < w - boarderWidth; i++)
                 {
                     // Brightness runs from 0 at the top-left to near 1 at the bottom-right.
-                    float addition = 0.5f*((float)i / (float)w)+0.5f*((float)j / (float)h);
+                    float addition = 0.5f*(i / (float)w)+0.5f*(j / (float)h);
                     c[i + j * Texture.Width] = new Color(addition, addition, addition,0.5f);
                 }
             }

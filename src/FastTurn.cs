@@ -97,7 +97,7 @@ namespace Catch_A_Cold
                 // that is X from 12 to 51.
                 while (X < (size - size / 5))
                 {
-                    int y = (int)(Math.Abs(X - size / 2) * 2.25f + size / 5 * (float)((Math.Cos((float)frame / (float)(texture.Length) * Math.PI * 2) + 1) / 2));
+                    int y = (int)(Math.Abs(X - size / 2) * 2.25f + size / 5 * (float)((Math.Cos(frame / (float)(texture.Length) * Math.PI * 2) + 1) / 2));
                     for (int x = (int)(X - size / 8); x < (int)(X + size / 8); x++)
                     {
                         // Alpha falls linearly from 1 at the stroke centre to 0 at size/8 away.
@@ -117,7 +117,7 @@ namespace Catch_A_Cold
                 while (X < (size - size / 5))
                 {
                     // Mirror stroke drawn from the opposite edge in the second colour.
-                    int y = (int)(size - Math.Abs(X - size / 2) * 2.25f - (size) / 5 * (float)((Math.Cos((float)frame / (float)(texture.Length) * Math.PI * 2) + 1) / 2));
+                    int y = (int)(size - Math.Abs(X - size / 2) * 2.25f - (size) / 5 * (float)((Math.Cos(frame / (float)(texture.Length) * Math.PI * 2) + 1) / 2));
                     for (int x = (int)(X - size / 8); x < (int)(X + size / 8); x++)
                     {
                         float alpha = (1 - Math.Abs(X - x) / (size / 8));

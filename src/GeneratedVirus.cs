@@ -553,7 +553,7 @@ namespace Catch_A_Cold
                 Color col = Color.White;
                 float x = 0;
                 float percent = 0;
-                percent = (float)i / (float)tex.Length;
+                percent = i / (float)tex.Length;
                 if (percent > .5f)
                     percent = 1f - percent;
                 percent /= .5f;
@@ -605,19 +605,19 @@ namespace Catch_A_Cold
                     x = ellipseRad + innerEllipseRad - (int)(Math.Sqrt(Math.Pow(height / 2, 2) * Math.Pow(innerEllipseRad, 2) * (Math.Pow(height / 2, 2) - Math.Pow(q - height / 2, 2))) / (Math.Pow(height / 2 + .0001, 2)));
                     int y = (int)(tex[i].Height - 2 - ellipseRady + q);
                     if (y > tex[i].Height / 2)
-                        info[(int)x - (int)ellipseRad].High = (int)y;
+                        info[(int)x - (int)ellipseRad].High = y;
 
                     else
-                        info[(int)x - (int)ellipseRad].Low = (int)y;
-                    data[(int)x + (int)(y * tex[i].Width)] = col;
+                        info[(int)x - (int)ellipseRad].Low = y;
+                    data[(int)x + y * tex[i].Width] = col;
                     if (q >= 1)
-                        if (data[(int)x + (int)((int)(y) - 1) * tex[i].Width] == default(Color))
-                            data[(int)x + (int)(y - 1) * tex[i].Width] = col;
-                    if (data[(int)x + (int)((int)(y) + 1) * tex[i].Width] == default(Color))
-                        data[(int)x + (int)(y + 1) * tex[i].Width] = col;
-                    if (data[(int)(x - 1 + (int)(y) * tex[i].Width)] == default(Color))
+                        if (data[(int)x + (y - 1) * tex[i].Width] == default(Color))
+                            data[(int)x + (y - 1) * tex[i].Width] = col;
+                    if (data[(int)x + (y + 1) * tex[i].Width] == default(Color))
+                        data[(int)x + (y + 1) * tex[i].Width] = col;
+                    if (data[(int)(x - 1 + y * tex[i].Width)] == default(Color))
                         data[(int)(x - 1 + y * tex[i].Width)] = col;
-                    if (data[(int)(x + 1 + (int)(y) * tex[i].Width)] == default(Color))
+                    if (data[(int)(x + 1 + y * tex[i].Width)] == default(Color))
                         data[(int)(x + 1 + y * tex[i].Width)] = col;
                 }
 
@@ -631,7 +631,7 @@ namespace Catch_A_Cold
                         // 0.6 = 0.9 at the centre.
                         float yPart = 1 - (Math.Abs(y - (tex[i].Height - 2) / 2f) / ((tex[i].Height / 2) * percent));
                         yPart *= .6f;
-                        data[(int)x + (int)(y * tex[i].Width)] = new Color((float)col.R / 256, (float)col.G / 256, (float)col.B / 256, (1.5f * yPart * xPart));
+                        data[(int)x + y * tex[i].Width] = new Color((float)col.R / 256, (float)col.G / 256, (float)col.B / 256, (1.5f * yPart * xPart));
                     }
                 }
                 info = new OddsNEnds.DualAnswer[1];
@@ -639,28 +639,28 @@ namespace Catch_A_Cold
                 {
                     int y = (int)((1 - Math.Cos((x - (ellipseRad + innerEllipseRad)) / ((ellipseRadx - innerEllipseRadx) - (ellipseRad + innerEllipseRad)) * 1 * 2 * Math.PI)) * (ellipseRady / 12) * percent);
                     y = (int)(ellipseRady - y);
-                    info[0].High = (int)y;
-                    data[(int)x + (int)(y * tex[i].Width)] = col;
+                    info[0].High = y;
+                    data[(int)x + y * tex[i].Width] = col;
                     if (y >= 1)
-                        if (data[(int)x + (int)((int)(y) - 1) * tex[i].Width] == default(Color))
-                            data[(int)x + (int)(y - 1) * tex[i].Width] = col;
-                    if (data[(int)x + (int)((int)(y) + 1) * tex[i].Width] == default(Color))
-                        data[(int)x + (int)(y + 1) * tex[i].Width] = col;
-                    if (data[(int)(x - 1 + (int)(y) * tex[i].Width)] == default(Color))
+                        if (data[(int)x + (y - 1) * tex[i].Width] == default(Color))
+                            data[(int)x + (y - 1) * tex[i].Width] = col;
+                    if (data[(int)x + (y + 1) * tex[i].Width] == default(Color))
+                        data[(int)x + (y + 1) * tex[i].Width] = col;
+                    if (data[(int)(x - 1 + y * tex[i].Width)] == default(Color))
                         data[(int)(x - 1 + y * tex[i].Width)] = col;
-                    if (data[(int)(x + 1 + (int)(y) * tex[i].Width)] == default(Color))
+                    if (data[(int)(x + 1 + y * tex[i].Width)] == default(Color))
                         data[(int)(x + 1 + y * tex[i].Width)] = col;
-                    y = (int)(tex[i].Height - 2 - y);
-                    info[0].Low = (int)y;
-                    data[(int)x + (int)(y * tex[i].Width)] = col;
+                    y = tex[i].Height - 2 - y;
+                    info[0].Low = y;
+                    data[(int)x + y * tex[i].Width] = col;
                     if (y >= 1)
-                        if (data[(int)x + (int)((int)(y) - 1) * tex[i].Width] == default(Color))
-                            data[(int)x + (int)(y - 1) * tex[i].Width] = col;
-                    if (data[(int)x + (int)((int)(y) + 1) * tex[i].Width] == default(Color))
-                        data[(int)x + (int)(y + 1) * tex[i].Width] = col;
-                    if (data[(int)(x - 1 + (int)(y) * tex[i].Width)] == default(Color))
+                        if (data[(int)x + (y - 1) * tex[i].Width] == default(Color))
+                            data[(int)x + (y - 1) * tex[i].Width] = col;
+                    if (data[(int)x + (y + 1) * tex[i].Width] == default(Color))
+                        data[(int)x + (y + 1) * tex[i].Width] = col;
+                    if (data[(int)(x - 1 + y * tex[i].Width)] == default(Color))
                         data[(int)(x - 1 + y * tex[i].Width)] = col;
-                    if (data[(int)(x + 1 + (int)(y) * tex[i].Width)] == default(Color))
+                    if (data[(int)(x + 1 + y * tex[i].Width)] == default(Color))
                         data[(int)(x + 1 + y * tex[i].Width)] = col;
                     for (int y2 = (int)info[0].Low + 1; y2 < (int)info[0].High; y2++)
                     {
@@ -668,7 +668,7 @@ namespace Catch_A_Cold
 
                         float yPart = 1 - (Math.Abs(y2 - (tex[i].Height - 2) / 2f) / ((tex[i].Height / 2) * percent));
                         yPart *= .6f;
-                        data[(int)x + (int)(y2 * tex[i].Width)] = new Color((float)col.R / 256, (float)col.G / 256, (float)col.B / 256, (1.5f * yPart * xPart));
+                        data[(int)x + y2 * tex[i].Width] = new Color((float)col.R / 256, (float)col.G / 256, (float)col.B / 256, (1.5f * yPart * xPart));
 
 
                     }
@@ -679,18 +679,18 @@ namespace Catch_A_Cold
                     x = ellipseRadx - innerEllipseRadx - 1 + (int)(Math.Sqrt(Math.Pow(height / 2, 2) * Math.Pow(innerEllipseRadx, 2) * (Math.Pow(height / 2, 2) - Math.Pow(q - height / 2, 2))) / (Math.Pow(height / 2 + .0001, 2)));
                     int y = (int)(tex[i].Height - 2 - ellipseRady + q);
                     if (y > tex[i].Height / 2)
-                        info[(int)x - (int)(ellipseRadx - 1 - innerEllipseRadx)].High = (int)y;
+                        info[(int)x - (int)(ellipseRadx - 1 - innerEllipseRadx)].High = y;
                     else
-                        info[(int)x - (int)(ellipseRadx - 1 - innerEllipseRadx)].Low = (int)y;
-                    data[(int)x + (int)(y * tex[i].Width)] = col;
+                        info[(int)x - (int)(ellipseRadx - 1 - innerEllipseRadx)].Low = y;
+                    data[(int)x + y * tex[i].Width] = col;
                     if (y >= 1)
-                        if (data[(int)x + (int)((int)(y) - 1) * tex[i].Width] == default(Color))
-                            data[(int)x + (int)(y - 1) * tex[i].Width] = col;
-                    if (data[(int)x + (int)((int)(y) + 1) * tex[i].Width] == default(Color))
-                        data[(int)x + (int)(y + 1) * tex[i].Width] = col;
-                    if (data[(int)(x - 1 + (int)(y) * tex[i].Width)] == default(Color))
+                        if (data[(int)x + (y - 1) * tex[i].Width] == default(Color))
+                            data[(int)x + (y - 1) * tex[i].Width] = col;
+                    if (data[(int)x + (y + 1) * tex[i].Width] == default(Color))
+                        data[(int)x + (y + 1) * tex[i].Width] = col;
+                    if (data[(int)(x - 1 + y * tex[i].Width)] == default(Color))
                         data[(int)(x - 1 + y * tex[i].Width)] = col;
-                    if (data[(int)(x + 1 + (int)(y) * tex[i].Width)] == default(Color))
+                    if (data[(int)(x + 1 + y * tex[i].Width)] == default(Color))
                         data[(int)(x + 1 + y * tex[i].Width)] = col;
                 }
 
@@ -702,7 +702,7 @@ namespace Catch_A_Cold
                     {
                         float yPart = 1 - (Math.Abs(y - (tex[i].Height - 2) / 2f) / ((tex[i].Height * percent) / 2));
                         yPart *= .6f;
-                        data[(int)x + (int)(y * tex[i].Width)] = new Color((float)col.R / 256, (float)col.G / 256, (float)col.B / 256, (1.5f * yPart * xPart));
+                        data[(int)x + y * tex[i].Width] = new Color((float)col.R / 256, (float)col.G / 256, (float)col.B / 256, (1.5f * yPart * xPart));
                     }
                 }
                 tex[i].SetData(data);

@@ -156,7 +156,7 @@ namespace Catch_A_Cold
                     // reaching 0 at radius size / 2.
                     for (int y = (int)yLims.Low + 1; y < yLims.High; y++)
                     {
-                        Vector2 Dist = new Vector2((float)(x - size / 2), (float)(y - size / 2));
+                        Vector2 Dist = new Vector2(x - size / 2, y - size / 2);
                         float alpha = 1f - Dist.Length() / (size / 2);
                         col[x + y * text.Width] = new Color(O.R / 255f * ratio + R.R / 255f * (1 - ratio),
                             O.G / 255f * ratio + R.G / 255f * (1 - ratio), O.B / 255f * ratio + R.B / 255f * (1 - ratio),
@@ -176,24 +176,24 @@ namespace Catch_A_Cold
                     if ((y - (size / 2 - size * T / 2)) < size * T / 6)
                     {
                         x = -(int)(0.5 * Math.Sqrt(Math.Pow(size * T / 6, 2) - Math.Pow(y - (int)(size / 2 - size * T / 2) - size * T / 6, 2)) * 
-                            ((Math.Sin((float)i / (float)images.Length * 2 * Math.PI) + 1) / 2) +
+                            ((Math.Sin(i / (float)images.Length * 2 * Math.PI) + 1) / 2) +
                             Math.Sqrt(Math.Pow((int)(size / 2 * T + 1), 2) - Math.Pow(y - size / 2, 2)) *
-                            ((Math.Sin((1 - ((float)i / (float)images.Length)) * 2 * Math.PI) + 1) / 2)) + (size / 2);
+                            ((Math.Sin((1 - (i / (float)images.Length)) * 2 * Math.PI) + 1) / 2)) + (size / 2);
                     }
                     else if ((y - (size / 2 - size * T / 2)) < size * T / 3 * 2 + size * T / 6)
                     {
                         x = (int)(Math.Cos((y - size * T / 6) / (size * T / 3 * 2) * Math.PI * 2 + 1) / 2 * (size * T / 6) *
-                            ((Math.Sin((float)i / (float)images.Length * 2 * Math.PI) + 1) / 2) -
+                            ((Math.Sin(i / (float)images.Length * 2 * Math.PI) + 1) / 2) -
                             Math.Sqrt(Math.Pow((int)(size / 2 * T + 1), 2) - Math.Pow(y - size / 2, 2)) *
-                            ((Math.Sin((1 - ((float)i / (float)images.Length)) * 2 * Math.PI) + 1) / 2)) + (size / 2);
+                            ((Math.Sin((1 - (i / (float)images.Length)) * 2 * Math.PI) + 1) / 2)) + (size / 2);
                     }
                     else if ((y - (size / 2 - size * T / 2)) < size * T / 3 * 3)
                     {
                         x = -(int)(0.5 * Math.Sqrt(Math.Pow(size * T / 6, 2) - Math.Pow(
                             y - (int)(size / 2 - size * T / 2) - (size * T / 6 + size * T / 3 * 2), 2)) *
-                            ((Math.Sin((float)i / (float)images.Length * 2 * Math.PI) + 1) / 2) +
+                            ((Math.Sin(i / (float)images.Length * 2 * Math.PI) + 1) / 2) +
                             Math.Sqrt(Math.Pow((int)(size / 2 * T + 1), 2) - Math.Pow(y - size / 2, 2)) *
-                            ((Math.Sin((1 - ((float)i / (float)images.Length)) * 2 * Math.PI) + 1) / 2)) + (size / 2);
+                            ((Math.Sin((1 - (i / (float)images.Length)) * 2 * Math.PI) + 1) / 2)) + (size / 2);
 
                         // Stops a negative column from being written into the previous row.
                         if (x < 0) x = size / 2;
@@ -206,7 +206,7 @@ namespace Catch_A_Cold
                     if (x < size / 2)
                         for (x++; x < size / 2; x++)
                         {
-                            Vector2 Dist = new Vector2((float)(x - size / 2), (float)(y - size / 2));
+                            Vector2 Dist = new Vector2(x - size / 2, y - size / 2);
                             float alpha = 1f - Dist.Length() / (size / 2);
                             col[x + y * text.Width] = new Color(R.R / 255f, R.G / 255f, R.B / 255f, alpha);
                         }

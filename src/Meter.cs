@@ -115,7 +115,7 @@ namespace Catch_A_Cold
                 y1 = (int)Math.Sqrt(Math.Pow((Texture.Width / 2) - 1, 2) - Math.Pow(i + 1 - (Texture.Width / 2), 2)) + Texture.Height - (Texture.Width / 2) - 1;
                 Pixels[(int)i + (y1) * Texture.Width] = new Color(1, 1, 1, 0.5f);
 
-                if ((((Texture.Height - y1) / (float)Texture.Height) < (displayCount / (float)Total)) && y1 != 0)
+                if ((((Texture.Height - y1) / (float)Texture.Height) < (displayCount / Total)) && y1 != 0)
                     for (int j = (int)i + 1; j < Texture.Width - 2 - i; j++)
                     {
                         Pixels[j + (y1) * Texture.Width] = new Color(0.5f + 0.5f * (1f - Math.Abs(Texture.Width / 2 - j) / (float)(Texture.Width / 2)), 0.5f + 0.5f * (1f - Math.Abs(Texture.Width / 2 - j) / (float)(Texture.Width / 2)), 0.5f + 0.5f * (1f - Math.Abs(Texture.Width / 2 - j) / (float)(Texture.Width / 2)), 1);
@@ -131,7 +131,7 @@ namespace Catch_A_Cold
                 Pixels[(y1) * Texture.Width] = new Color(1, 1, 1, 0.5f);
                 Pixels[Texture.Width - 1 + (y1) * Texture.Width] = new Color(1, 1, 1, 0.5f);
 
-                if ((((Texture.Height - y1) / (float)Texture.Height) < (displayCount / (float)Total)))
+                if ((((Texture.Height - y1) / (float)Texture.Height) < (displayCount / Total)))
                     for (int i2 = 2; i2 < Texture.Width - 2; i2++)
                     {
                         Pixels[i2 + ((y1)) * Texture.Width] = new Color(0.5f + 0.5f * (1f - Math.Abs((Texture.Width / 2) - i2) / (float)(Texture.Width / 2)), 0.5f + 0.5f * (1f - Math.Abs((Texture.Width / 2) - i2) / (float)(Texture.Width / 2)), 0.5f + 0.5f * (1f - Math.Abs((Texture.Width / 2) - i2) / (float)(Texture.Width / 2)), 1);
@@ -147,7 +147,7 @@ namespace Catch_A_Cold
                 Pixels[(int)i + (y1) * Texture.Width] = new Color(1, 1, 1, 0.5f);
                 y1 = -(int)Math.Sqrt(Math.Pow((Texture.Width / 2) - 1, 2) - Math.Pow(i + 1 - (Texture.Width / 2), 2)) + (Texture.Width / 2) + 1;
                 Pixels[(int)i + (y1) * Texture.Width] = new Color(1, 1, 1, 0.5f);
-                if ((((Texture.Height - y1) / (float)Texture.Height) < (displayCount / (float)Total)) && y1 != (Texture.Height - 1))
+                if ((((Texture.Height - y1) / (float)Texture.Height) < (displayCount / Total)) && y1 != (Texture.Height - 1))
                     for (int j = (int)i + 1; j < Texture.Width - 2 - i; j++)
                     {
                         Pixels[j + (y1) * Texture.Width] = new Color(0.5f + 0.5f * (1f - Math.Abs(Texture.Width / 2 - j) / (float)(Texture.Width / 2)), 0.5f + 0.5f * (1f - Math.Abs(Texture.Width / 2 - j) / (float)(Texture.Width / 2)), 0.5f + 0.5f * (1f - Math.Abs(Texture.Width / 2 - j) / (float)(Texture.Width / 2)), 1);
@@ -244,10 +244,10 @@ namespace Catch_A_Cold
             Viewport viewport = sb.GraphicsDevice.Viewport;
             // Draws the whole frame dimmed as the empty background, rotated -90° about its centre,
             // in the middle of the viewport.
-            sb.Draw(Texture, new Rectangle(viewport.Width / 2 - Texture.Width / 2, viewport.Height / 2 - Texture.Height / 2, Texture.Width, Texture.Height), new Rectangle(0, 0, Texture.Width, Texture.Height), new Color(0.2f, 0.2f, 0.2f, 2), (float)-Math.PI / 2, new Vector2((float)(Texture.Width / 2), (float)(Texture.Height / 2)), SpriteEffects.None, 1);
+            sb.Draw(Texture, new Rectangle(viewport.Width / 2 - Texture.Width / 2, viewport.Height / 2 - Texture.Height / 2, Texture.Width, Texture.Height), new Rectangle(0, 0, Texture.Width, Texture.Height), new Color(0.2f, 0.2f, 0.2f, 2), (float)-Math.PI / 2, new Vector2(Texture.Width / 2, Texture.Height / 2), SpriteEffects.None, 1);
             // Draws the lit part over the background, cropped to displayCount/Total of the frame
             // height. At 50 of 100 on a 64-pixel frame, that is 32 rows.
-            sb.Draw(Texture, new Rectangle(viewport.Width / 2 - Texture.Width / 2, viewport.Height / 2 - Texture.Height / 2, Texture.Width, (int)(Texture.Height * (displayCount / Total))), new Rectangle(0, 0, Texture.Width, (int)(Texture.Height * (displayCount / Total))), Color.White, (float)-Math.PI / 2, new Vector2((float)(Texture.Width / 2), (float)(Texture.Height / 2)), SpriteEffects.None, 1);
+            sb.Draw(Texture, new Rectangle(viewport.Width / 2 - Texture.Width / 2, viewport.Height / 2 - Texture.Height / 2, Texture.Width, (int)(Texture.Height * (displayCount / Total))), new Rectangle(0, 0, Texture.Width, (int)(Texture.Height * (displayCount / Total))), Color.White, (float)-Math.PI / 2, new Vector2(Texture.Width / 2, Texture.Height / 2), SpriteEffects.None, 1);
         }
 
         public Texture2D[] Generate(int width)

@@ -224,8 +224,8 @@ namespace Catch_A_Cold
                 // painted above.
                 for (int iy = (int)(size / 2 - (size / 2 * Covering)); iy < size / 2 + (size / 2 * Covering) - 1; iy++)
                 {
-                    int ix = (int)(size / 2 - (Math.Sin((float)(iy - (size / 2 - (size / 2 * Covering))) / (size * Covering) * 3f * Math.PI) * ((Math.Sin((float)j / (float)Returnvalue.Length * 2f * Math.PI) + 1) / 2) * .5f
-                        + Math.Sin((float)(iy - (size / 2 - (size / 2 * Covering))) / (size * Covering) * Math.PI) * ((Math.Sin((1 - (float)j / (float)Returnvalue.Length) * 2f * Math.PI) + 1) / 2) * 3) * 2 * size / 20);
+                    int ix = (int)(size / 2 - (Math.Sin((float)(iy - (size / 2 - (size / 2 * Covering))) / (size * Covering) * 3f * Math.PI) * ((Math.Sin(j / (float)Returnvalue.Length * 2f * Math.PI) + 1) / 2) * .5f
+                        + Math.Sin((float)(iy - (size / 2 - (size / 2 * Covering))) / (size * Covering) * Math.PI) * ((Math.Sin((1 - j / (float)Returnvalue.Length) * 2f * Math.PI) + 1) / 2) * 3) * 2 * size / 20);
 
                     c[ix + iy * t.Width] = new Color(DarkColor.R/ 255f, DarkColor.G / 255f, DarkColor.B / 255f, .5f);
 

@@ -30,7 +30,7 @@ namespace Catch_A_Cold
                     // The alpha falls off with distance from the centre, relative to the width.
                     // Indexing is x*Width + y, which matches row-major order only because the
                     // texture is square.
-                    Pixels[x * Texture.Width + y] = new Color(Temp.R / 255f, Temp.G / 255f, Temp.B / 255f, (float)(Texture.Width - Math.Sqrt(Math.Pow(x - Texture.Width / 2f, 2) + Math.Pow(y - Texture.Height / 2, 2)))/(float)Texture.Width);
+                    Pixels[x * Texture.Width + y] = new Color(Temp.R / 255f, Temp.G / 255f, Temp.B / 255f, (float)(Texture.Width - Math.Sqrt(Math.Pow(x - Texture.Width / 2f, 2) + Math.Pow(y - Texture.Height / 2, 2)))/ Texture.Width);
                 }
             }
             Texture.SetData<Color>(Pixels);

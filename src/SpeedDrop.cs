@@ -60,7 +60,7 @@ namespace Catch_A_Cold
 
             // The rotation passed to the constructor and assigned above is replaced here by a
             // seeded random angle.
-            Rotation = (float)random.Next(0, 314) / 100f;
+            Rotation = random.Next(0, 314) / 100f;
         }
 
         public bool Update(bool TimeStopping)

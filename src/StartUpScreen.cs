@@ -1496,7 +1496,7 @@ namespace Catch_A_Cold
                                 // 4..255. Dividing by 256 maps those to about 0.89..1.0, 0.56..1.0
                                 // and 0.02..1.0. At least one channel is always bright and at most
                                 // one can be near black.
-                                color[D] = (random.Next((int)(256f - Math.Pow((double)i, 2.0) * 28), 256)) / 256f;
+                                color[D] = (random.Next((int)(256f - Math.Pow(i, 2.0) * 28), 256)) / 256f;
                             }
                             Animations.PlayerColor[CurrentPlayer] = new Color(color[0], color[1], color[2]);
                         }
@@ -1576,7 +1576,7 @@ namespace Catch_A_Cold
                                     // Same channel walk and bounds as the gamepad path. The first
                                     // visited channel is 228..255, the second 144..255 and the
                                     // third 4..255, each divided by 256.
-                                    color[D] = (random.Next((int)(256f - Math.Pow((double)i, 2.0) * 28), 256)) / 256f;
+                                    color[D] = (random.Next((int)(256f - Math.Pow(i, 2.0) * 28), 256)) / 256f;
                                 }
                                 Animations.PlayerColor[CurrentPlayer] = new Color(color[0], color[1], color[2]);
                             }

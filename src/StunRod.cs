@@ -109,7 +109,7 @@ namespace Catch_A_Cold
           //anti-alias
           for (int i = size / 2 + j + 1; i < size / 2 - j - 1; i++)
           {
-            float a1 = 1 - (float)Math.Abs((size / 2) - i) / (float)(circleSize / 2);
+            float a1 = 1 - Math.Abs((size / 2) - i) / (float)(circleSize / 2);
             colorData[x + i * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, a1);
           }
           x = (int)Math.Sqrt(Math.Pow(circleSize / 2, 2) - Math.Pow(j, 2)) / 2;
@@ -121,7 +121,7 @@ namespace Catch_A_Cold
           //anti-alias
           for (int i = size / 2 + j + 1; i < size / 2 - j - 1; i++)
           {
-            float a1 = 1 - (float)Math.Abs((size / 2) - i) / (float)(circleSize / 2);
+            float a1 = 1 - Math.Abs((size / 2) - i) / (float)(circleSize / 2);
             colorData[x + i * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, a1);
           }
         }
@@ -142,7 +142,7 @@ namespace Catch_A_Cold
           //anti-alias and gradient
           for (int i = (int)y3.Y + 2; i <= (int)y3.X - 2; i++)
           {
-            float a1 = 1 - (float)Math.Abs((size / 2) - i) / (float)(circleSize / 2);
+            float a1 = 1 - Math.Abs((size / 2) - i) / (float)(circleSize / 2);
             colorData[x + i * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, a1);
           }
         }

@@ -51,7 +51,7 @@ namespace Catch_A_Cold
             }
 
             // Starting angle lies in 0 to 3.13 radians, just under half a turn.
-            Rotation = (float)random.Next(0, 314) / 100f;
+            Rotation = random.Next(0, 314) / 100f;
         }
 
         /// <summary>
@@ -128,9 +128,9 @@ namespace Catch_A_Cold
                     {
                         Current *= .98f;
                         if (a <= 6)
-                            cValue = (float)a / 6f;
+                            cValue = a / 6f;
                         else
-                            cValue = (float)(12 - a) / 6f;
+                            cValue = (12 - a) / 6f;
                         cValue += .2f;
                         color[(int)Current.X + size / 2 + ((int)Current.Y + size / 2) * temp.Width] = new Color(outerColor.R / 255f, outerColor.G / 255f, outerColor.B / 255f, cValue);
                         // The same point mirrored about the horizontal centre line.

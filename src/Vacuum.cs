@@ -111,7 +111,7 @@ namespace Catch_A_Cold
                 {
                     // With size 16 the outer radius falls from 6 at k = 0 to 0 at k = 29: 6 * (1 -
                     // k / 30), truncated.
-                    int radius = (int)((size / 2 - 2) * (1 - ((float)k / (float)Anim.Length)));
+                    int radius = (int)((size / 2 - 2) * (1 - (k / (float)Anim.Length)));
                     int radius2 = radius - (size / 4);
                     if (radius2 < 0)
                         radius2 += (size / 2 - 2);

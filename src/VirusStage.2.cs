@@ -26,7 +26,7 @@ namespace Catch_A_Cold
             rbc.Position = new Vector2
             (
                 ((You.Offset.X) + (viewport.TitleSafeArea.Width * 1.5f)),
-                (float)random.Next
+                random.Next
                 (
                     viewport.TitleSafeArea.Y + background.Top.Height + rbc.CollideRect.Height,
                     viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height -
@@ -50,7 +50,7 @@ namespace Catch_A_Cold
             amino.Position = new Vector2
             (
                 ((You.Offset.X) + (viewport.TitleSafeArea.Width * 1.5f)),
-                (float)random.Next
+                random.Next
                 (
                     viewport.TitleSafeArea.Y + background.Top.Height + amino.CollideRect.Height,
                     viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height -
@@ -68,7 +68,7 @@ namespace Catch_A_Cold
             vacuum.Position = new Vector2
             (
                 ((You.Offset.X) + (viewport.TitleSafeArea.Width * 1.5f)),
-                (float)random.Next
+                random.Next
                 (
                     viewport.TitleSafeArea.Y + background.Top.Height + vacuum.CollideRect.Height,
                     viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height -
@@ -86,7 +86,7 @@ namespace Catch_A_Cold
             time.Position = new Vector2
             (
                 ((You.Offset.X) + (viewport.TitleSafeArea.Width * 1.5f)),
-                (float)random.Next
+                random.Next
                 (
                     viewport.TitleSafeArea.Y + background.Top.Height + time.CollideRect.Height,
                     viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height -
@@ -104,7 +104,7 @@ namespace Catch_A_Cold
             swi.Position = new Vector2
             (
                 ((You.Offset.X) + (viewport.TitleSafeArea.Width * 1.5f)),
-                (float)random.Next
+                random.Next
                 (
                     viewport.TitleSafeArea.Y + background.Top.Height + swi.CollideRect.Height,
                     viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height -
@@ -122,7 +122,7 @@ namespace Catch_A_Cold
             fast.Position = new Vector2
             (
                 ((You.Offset.X) + (viewport.TitleSafeArea.Width * 1.5f)),
-                (float)random.Next
+                random.Next
                 (
                     viewport.TitleSafeArea.Y + background.Top.Height + fast.CollideRect.Height,
                     viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height -
@@ -140,7 +140,7 @@ namespace Catch_A_Cold
             trinity.Position = new Vector2
             (
                 ((You.Offset.X) + (viewport.TitleSafeArea.Width * 1.5f)),
-                (float)random.Next
+                random.Next
                 (
                     viewport.TitleSafeArea.Y + background.Top.Height + trinity.CollideRect.Height,
                     viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height -
@@ -158,7 +158,7 @@ namespace Catch_A_Cold
             stun.Position = new Vector2
             (
                 ((You.Offset.X) + (viewport.TitleSafeArea.Width * 1.5f)),
-                (float)random.Next
+                random.Next
                 (
                     viewport.TitleSafeArea.Y + background.Top.Height + stun.CollideRect.Height,
                     viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height -
@@ -175,7 +175,7 @@ namespace Catch_A_Cold
             Vector2 flashPos = new Vector2
             (
                 ((You.Offset.X) + (viewport.TitleSafeArea.Width * 1.5f)),
-                (float)random.Next
+                random.Next
                 (
                     viewport.TitleSafeArea.Y + background.Top.Height + 32,
                     viewport.TitleSafeArea.Y + viewport.TitleSafeArea.Height - (background.Top.Height + 32)

@@ -1315,12 +1315,12 @@ namespace Catch_A_Cold
                                                     // above the player's own, so it always outruns the
                                                     // shooter.
                                                     newbullet.Velocity = new Vector2((this.Player[i].Speed + 30)
-                                                        * (float)Math.Abs(Math.Cos((double)this.Player[i].Rotation)), (this.Player[i].Speed + 30) * (float)Math.Sin((double)this.Player[i].Rotation));
+                                                        * (float)Math.Abs(Math.Cos(this.Player[i].Rotation)), (this.Player[i].Speed + 30) * (float)Math.Sin(this.Player[i].Rotation));
                                                     // The bullet starts half a body width out along the
                                                     // facing direction, at the virus's nose, so it does
                                                     // not hit the shooter.
                                                     newbullet.Position = this.Player[i].Offset + new Vector2(this.Player[i].Position.X, this.Player[i].Position.Y) + new Vector2((this.Player[i].Rect.Width / 2)
-                                                        * (float)Math.Cos((double)this.Player[i].Rotation), this.Player[i].Rect.Width / 2 * (float)Math.Sin((double)this.Player[i].Rotation));
+                                                        * (float)Math.Cos(this.Player[i].Rotation), this.Player[i].Rect.Width / 2 * (float)Math.Sin(this.Player[i].Rotation));
                                                     newbullet.Rotation = this.Player[i].Rotation;
 
                                                     Bullets.Add(newbullet);
@@ -1355,11 +1355,11 @@ namespace Catch_A_Cold
                                                     Bullet newbullet = new Bullet(base.Game.GraphicsDevice, random.Next(), base.Game.Content, new Color(this.Player[i].FillColor.R,
                                                         this.Player[i].FillColor.G, this.Player[i].FillColor.B, (byte)255));
 
-                                                    newbullet.Velocity = new Vector2((this.Player[i].Speed + 30) * (float)newdir.X,
-                                                        (this.Player[i].Speed + 30) * (float)newdir.Y);
+                                                    newbullet.Velocity = new Vector2((this.Player[i].Speed + 30) * newdir.X,
+                                                        (this.Player[i].Speed + 30) * newdir.Y);
 
                                                     newbullet.Position = this.Player[i].Offset + new Vector2(this.Player[i].Position.X, this.Player[i].Position.Y) + new Vector2((this.Player[i].Rect.Width / 2)
-                                                        * (float)Math.Cos((double)this.Player[i].Rotation), this.Player[i].Rect.Width / 2 * (float)Math.Sin((double)this.Player[i].Rotation));
+                                                        * (float)Math.Cos(this.Player[i].Rotation), this.Player[i].Rect.Width / 2 * (float)Math.Sin(this.Player[i].Rotation));
 
                                                     // The sprite is turned a further 90 degrees on top
                                                     // of the aim angle, so the art lines up with the
@@ -1845,7 +1845,7 @@ namespace Catch_A_Cold
                                     // IEEERemainder returns a value from -15 to 15, not 0 to 29.
                                     // Frame 31 gives 1 and frame 20 gives -10, so the 0..5 window
                                     // below is 6 frames out of every 30.
-                                    int test = (int)Math.IEEERemainder((double)(SinglePlayerFrame), 30d);
+                                    int test = (int)Math.IEEERemainder(SinglePlayerFrame, 30d);
 
                                     if (Animations.SinglePlayerLevel == SinglePlayerLevel.I)
                                     {

@@ -152,7 +152,7 @@ namespace Catch_A_Cold
                 // Zoom factor for the statistic being revealed. It is 1 when GameOverCounter
                 // equals GameOverCounterMax and grows by 10 for every 25 counts of difference, so
                 // a difference of 25 gives 11.
-                float textScale = (float)(10 * (((float)(GameOverCounterMax - GameOverCounter)) / (float)25) + 1f);
+                float textScale = (float)(10 * ((GameOverCounterMax - GameOverCounter) / (float)25) + 1f);
                 for (int j = 0; j < Players; j++)
                 {
                     // Record and award bookkeeping runs only while Saved is false. Saved is set
@@ -178,13 +178,13 @@ namespace Catch_A_Cold
                                 {
                                     playerData[i].RBCCollected.Score = Player[j].TotalRBCs;
                                     if (Gamer.SignedInGamers[Player[j].PlayerIndex] != null)
-                                        playerData[i].RBCCollected.Player = ((Gamer)Gamer.SignedInGamers[Player[j].PlayerIndex]).Gamertag;
+                                        playerData[i].RBCCollected.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
                                 if (playerData[i].Deaths.Score < Player[j].Deaths)
                                 {
                                     playerData[i].Deaths.Score = Player[j].Deaths;
                                     if (Gamer.SignedInGamers[Player[j].PlayerIndex] != null)
-                                        playerData[i].Deaths.Player = ((Gamer)Gamer.SignedInGamers[Player[j].PlayerIndex]).Gamertag;
+                                        playerData[i].Deaths.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
                                 // Stored in the same units the results screen shows: divided by
                                 // PowerAddedFromPowers and labelled seconds.
@@ -192,25 +192,25 @@ namespace Catch_A_Cold
                                 {
                                     playerData[i].SecondsStunned.Score = Player[j].SecondsStunned / PowerAddedFromPowers;
                                     if (Gamer.SignedInGamers[Player[j].PlayerIndex] != null)
-                                        playerData[i].SecondsStunned.Player = ((Gamer)Gamer.SignedInGamers[Player[j].PlayerIndex]).Gamertag;
+                                        playerData[i].SecondsStunned.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
                                 if (playerData[i].PowerUpsUsed.Score < Player[j].PowerUpsUsed)
                                 {
                                     playerData[i].PowerUpsUsed.Score = Player[j].PowerUpsUsed;
                                     if (Gamer.SignedInGamers[Player[j].PlayerIndex] != null)
-                                        playerData[i].PowerUpsUsed.Player = ((Gamer)Gamer.SignedInGamers[Player[j].PlayerIndex]).Gamertag;
+                                        playerData[i].PowerUpsUsed.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
                                 if (playerData[i].DNACollected.Score < Player[j].TotalDNA)
                                 {
                                     playerData[i].DNACollected.Score = Player[j].TotalDNA;
                                     if (Gamer.SignedInGamers[Player[j].PlayerIndex] != null)
-                                        playerData[i].DNACollected.Player = ((Gamer)Gamer.SignedInGamers[Player[j].PlayerIndex]).Gamertag;
+                                        playerData[i].DNACollected.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
                                 if (playerData[i].SurvivalStreak.Score < Player[j].LongestSurvivalStreak / PowerAddedFromPowers)
                                 {
                                     playerData[i].SurvivalStreak.Score = Player[j].LongestSurvivalStreak / PowerAddedFromPowers;
                                     if (Gamer.SignedInGamers[Player[j].PlayerIndex] != null)
-                                        playerData[i].SurvivalStreak.Player = ((Gamer)Gamer.SignedInGamers[Player[j].PlayerIndex]).Gamertag;
+                                        playerData[i].SurvivalStreak.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
                                 // Speed is stored multiplied by 30, matching the nm/s figure
                                 // displayed below. For example, 2.5 becomes 75.
@@ -218,7 +218,7 @@ namespace Catch_A_Cold
                                 {
                                     playerData[i].TopSpeed.Score = (int)(Player[j].TopSpeed * 30);
                                     if (Gamer.SignedInGamers[Player[j].PlayerIndex] != null)
-                                        playerData[i].TopSpeed.Player = ((Gamer)Gamer.SignedInGamers[Player[j].PlayerIndex]).Gamertag;
+                                        playerData[i].TopSpeed.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
                             }
                         }
@@ -522,9 +522,9 @@ namespace Catch_A_Cold
                         // While the player is game-over, the background is drawn shifted by the
                         // player's position.
                         if (Player[i].GameOver)
-                            background.Draw(spriteBatch, new Vector2(Player[i].Offset.X + Player[i].Position.X, Player[i].Offset.Y), Player[i].Position.X, new Color(1f, 200f / 255f, 0f, (float)(Math.Sin((float)PlaqueLaunchingFrame / 4f) + 1) / 8f + 0.25f));
+                            background.Draw(spriteBatch, new Vector2(Player[i].Offset.X + Player[i].Position.X, Player[i].Offset.Y), Player[i].Position.X, new Color(1f, 200f / 255f, 0f, (float)(Math.Sin(PlaqueLaunchingFrame / 4f) + 1) / 8f + 0.25f));
                         else
-                            background.Draw(spriteBatch, new Vector2(Player[i].Offset.X, Player[i].Offset.Y), 0f, new Color(1f, 200f / 255f, 0f, (float)(Math.Sin((float)PlaqueLaunchingFrame / 4f) + 1) / 8f + 0.25f));
+                            background.Draw(spriteBatch, new Vector2(Player[i].Offset.X, Player[i].Offset.Y), 0f, new Color(1f, 200f / 255f, 0f, (float)(Math.Sin(PlaqueLaunchingFrame / 4f) + 1) / 8f + 0.25f));
                     }
                     else
                     {
@@ -561,7 +561,7 @@ namespace Catch_A_Cold
                     }
                     // Scale is 1 when the counter is at MaxPowerCounter and rises toward 9 as it
                     // runs down. With a max of 100 and 50 left, the scale is 5.
-                    float textScale = (float)(8 * (((float)(Player[i].MaxPowerCounter - powerUpTime)) / (float)Player[i].MaxPowerCounter) + 1);
+                    float textScale = (float)(8 * (((float)(Player[i].MaxPowerCounter - powerUpTime)) / Player[i].MaxPowerCounter) + 1);
                     float textWidth = MessageFont.MeasureString(powerUpText).X;
                     float textHeight = MessageFont.MeasureString(powerUpText).Y;
                     int widthFrame = cView.TitleSafeArea.Height / 2;
@@ -583,7 +583,7 @@ namespace Catch_A_Cold
                         if (Player[i].FlashFrame > FlashDuration * .7f)
                             peak = 1f;
                         else
-                            peak = (float)Math.Sin(((float)Player[i].FlashFrame / (float)(FlashDuration * .7f)) * MathHelper.PiOver2);
+                            peak = (float)Math.Sin((Player[i].FlashFrame / (float)(FlashDuration * .7f)) * MathHelper.PiOver2);
                         effect.Parameters["Alpha"].SetValue(peak);
                         effect.CurrentTechnique = effect.Techniques["BlackandWhite"];
                         spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
@@ -597,7 +597,7 @@ namespace Catch_A_Cold
                         // range. It rises from 0 at FlashDuration / 2 to 1 at FlashDuration.
                         if (Player[i].FlashFrame > FlashDuration / 2)
                         {
-                            peak = (float)Math.Sin((float)(Player[i].FlashFrame - FlashDuration / 2) / (float)(FlashDuration / 2) * MathHelper.PiOver2);
+                            peak = (float)Math.Sin((Player[i].FlashFrame - FlashDuration / 2) / (float)(FlashDuration / 2) * MathHelper.PiOver2);
                             spriteBatch.Draw(FlashMine.WhiteFlash, new Rectangle(0, 0, cView.Width, cView.Height), new Color((1f), 1f, 1f) * peak);
                         }
                         spriteBatch.End();
@@ -609,7 +609,7 @@ namespace Catch_A_Cold
                         effect.Parameters["BlurAmount"].SetValue(Player[i].RespawnTime / (Player[i].BlurFrame / 5f));
                         // A separable blur: this pass steps one texel horizontally, and the second
                         // pass steps one texel vertically.
-                        effect.Parameters["Delta"].SetValue(new Vector2(1f / (float)cView.Width, 0f));
+                        effect.Parameters["Delta"].SetValue(new Vector2(1f / cView.Width, 0f));
                         effect.CurrentTechnique = effect.Techniques["Blur"];
                         GraphicsDevice.SetRenderTarget(Player[i].BlurTarget1);
                         GraphicsDevice.Clear(Color.White);
@@ -622,7 +622,7 @@ namespace Catch_A_Cold
                         GraphicsDevice.SetRenderTarget(Player[i].BlurTarget2);
                         GraphicsDevice.Clear(Color.White);
                         spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
-                        effect.Parameters["Delta"].SetValue(new Vector2(0f, 1f / (float)cView.Height));
+                        effect.Parameters["Delta"].SetValue(new Vector2(0f, 1f / cView.Height));
                         effect.CurrentTechnique.Passes[0].Apply();
                         spriteBatch.Draw(Player[i].BlurTarget1, new Rectangle(0, 0, cView.Width / 4, cView.Height / 4), Color.White);
                         spriteBatch.End();
@@ -679,7 +679,7 @@ namespace Catch_A_Cold
                 {
                     // Switch animation: SwitchCount 60 gives 0, 30 gives π/4, and 0 gives π/2, a
                     // quarter turn over 60 counts.
-                    rot = (float)(((60f - SwitchCount) / 60f) * MathHelper.PiOver2);
+                    rot = ((60f - SwitchCount) / 60f) * MathHelper.PiOver2;
                 }
                 for (int i = 0; i < Players; i++)
                 {
@@ -711,12 +711,12 @@ namespace Catch_A_Cold
                     if (Players >= 2)
                     {
                         if (i == 0)
-                            spriteBatch.Draw(temp, new Rectangle(view.TitleSafeArea.X + targetVis.Width / 2, view.TitleSafeArea.Y + targetVis.Height / 2, (int)(view.TitleSafeArea.Width * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Height * Math.Sin(CurrentRotation + rot)), (int)(view.TitleSafeArea.Height / 2 * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Width / 2 * Math.Sin(CurrentRotation + rot))), targetVis, Color.White, CurrentRotation + rot, new Vector2((int)(targetVis.Width / 2), (float)targetVis.Height), flipped, 0);
+                            spriteBatch.Draw(temp, new Rectangle(view.TitleSafeArea.X + targetVis.Width / 2, view.TitleSafeArea.Y + targetVis.Height / 2, (int)(view.TitleSafeArea.Width * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Height * Math.Sin(CurrentRotation + rot)), (int)(view.TitleSafeArea.Height / 2 * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Width / 2 * Math.Sin(CurrentRotation + rot))), targetVis, Color.White, CurrentRotation + rot, new Vector2(targetVis.Width / 2, targetVis.Height), flipped, 0);
                         else if (i == 1)
-                            spriteBatch.Draw(Player[i].RenderTarget, new Rectangle(view.TitleSafeArea.X + targetVis.Width / 2, view.TitleSafeArea.Y + view.TitleSafeArea.Height / 2, (int)(view.TitleSafeArea.Width * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Height * Math.Sin(CurrentRotation + rot)), (int)(view.TitleSafeArea.Height / 2 * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Width / 2 * Math.Sin(CurrentRotation + rot))), targetVis, Color.White, CurrentRotation + rot, new Vector2((int)(targetVis.Width / 2), 0), flipped, 0);
+                            spriteBatch.Draw(Player[i].RenderTarget, new Rectangle(view.TitleSafeArea.X + targetVis.Width / 2, view.TitleSafeArea.Y + view.TitleSafeArea.Height / 2, (int)(view.TitleSafeArea.Width * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Height * Math.Sin(CurrentRotation + rot)), (int)(view.TitleSafeArea.Height / 2 * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Width / 2 * Math.Sin(CurrentRotation + rot))), targetVis, Color.White, CurrentRotation + rot, new Vector2(targetVis.Width / 2, 0), flipped, 0);
                     }
                     else
-                        spriteBatch.Draw(temp, new Rectangle(view.TitleSafeArea.X + targetVis.Width / 2, view.TitleSafeArea.Y + targetVis.Height / 2, (int)(view.TitleSafeArea.Width * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Height * Math.Sin(CurrentRotation + rot)), (int)(view.TitleSafeArea.Height * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Width * Math.Sin(CurrentRotation + rot))), targetVis, Color.White, CurrentRotation + rot, new Vector2((int)(targetVis.Width / 2), (int)(targetVis.Height / 2)), flipped, 0);
+                        spriteBatch.Draw(temp, new Rectangle(view.TitleSafeArea.X + targetVis.Width / 2, view.TitleSafeArea.Y + targetVis.Height / 2, (int)(view.TitleSafeArea.Width * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Height * Math.Sin(CurrentRotation + rot)), (int)(view.TitleSafeArea.Height * Math.Cos(CurrentRotation + rot) + view.TitleSafeArea.Width * Math.Sin(CurrentRotation + rot))), targetVis, Color.White, CurrentRotation + rot, new Vector2(targetVis.Width / 2, targetVis.Height / 2), flipped, 0);
                 }
                 // The distance meter between the halves is shown only when there is more than one
                 // player.
