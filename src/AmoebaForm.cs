@@ -223,7 +223,7 @@ namespace Catch_A_Cold
         public delegate void Closed(AmoebaForm Sender);
         private Color FillColor1 = Color.Cyan;
         private Color FillColor2 = Color.DarkGray;
-        public int boarderWidth = 10;
+        public int borderWidth = 10;
         private bool Open = false;
         private int MaxOpenAnim = 8;
         public Vector2 Size;
@@ -258,13 +258,13 @@ namespace Catch_A_Cold
             this.currentFont = sf;
             // The wrap width leaves room for the border on both sides, which is 40 px at the
             // default border of 10.
-            this.Lines = WordWrap(currentFont,Text,(int)Size.X - boarderWidth * 4);
+            this.Lines = WordWrap(currentFont,Text,(int)Size.X - borderWidth * 4);
             if (autoSizeY)
             {
                 // Height is line count times the first line's height plus 1, plus the borders,
                 // with a floor of 100. Lines[0] throws when Text is empty, so autoSizeY needs
                 // non-empty text.
-                Size.Y = Lines.Count * (currentFont.MeasureString(Lines[0]).Y + 1) + boarderWidth*4;
+                Size.Y = Lines.Count * (currentFont.MeasureString(Lines[0]).Y + 1) + borderWidth*4;
                 if(Size.Y < 100)
                     Size.Y = 100;
             }
@@ -359,7 +359,7 @@ namespace Catch_A_Cold
                 // grows or shrinks.
                 if (!Opening && !Closing)
                 {
-                    Vector2 v = new Vector2(boarderWidth * 2, boarderWidth);
+                    Vector2 v = new Vector2(borderWidth * 2, borderWidth);
                     for (int i = 0; i < Lines.Count; i++)
                     {
                         for (int j = 0; j < Lines[i].Length; j++)
@@ -368,7 +368,7 @@ namespace Catch_A_Cold
                             sb.DrawString(currentFont, Lines[i].Substring(j, 1), new Vector2(v.X + Rect.X, v.Y + Rect.Y), Color.White);
                             v.X += currentFont.MeasureString(Lines[i].Substring(j, 1)).X;
                         }
-                        v.X = boarderWidth * 2;
+                        v.X = borderWidth * 2;
                         v.Y += currentFont.MeasureString(Lines[i]).Y;
                     }
                     for (int i = 0; i < Triggers.Count; i++)
@@ -390,29 +390,29 @@ namespace Catch_A_Cold
             Texture2D Texture = new Texture2D(graphics, w, h);
             c = new Color[w * h];
 
-            for (int j = 0; j < boarderWidth; j++)
+            for (int j = 0; j < borderWidth; j++)
             {
                 for (int i = 0; i < w; i++)
                 {
                     // Border alpha peaks mid-band: with border 10, row 0 is 0, row 5 is 1 and row
                     // 9 is 0.2.
-                    c[i + j * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(j - boarderWidth / 2) / (float)(boarderWidth / 2)));
-                    c[i + (h - j - 1) * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(j - boarderWidth / 2) / (float)(boarderWidth / 2)));
+                    c[i + j * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(j - borderWidth / 2) / (float)(borderWidth / 2)));
+                    c[i + (h - j - 1) * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(j - borderWidth / 2) / (float)(borderWidth / 2)));
                 }
             }
-            for (int i = 0; i < boarderWidth; i++)
+            for (int i = 0; i < borderWidth; i++)
             {
                 // Side columns start at row i and stop before h − i, so they do not overwrite the
                 // top and bottom rows.
                 for (int j = i; j < h - i; j++)
                 {
-                    c[i + j * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(i - boarderWidth / 2) / (float)(boarderWidth / 2)));
-                    c[w - i - 1 + j * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(i - boarderWidth / 2) / (float)(boarderWidth / 2)));
+                    c[i + j * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(i - borderWidth / 2) / (float)(borderWidth / 2)));
+                    c[w - i - 1 + j * Texture.Width] = new Color(FillColor1.R, FillColor1.G, FillColor1.B, (1 - Math.Abs(i - borderWidth / 2) / (float)(borderWidth / 2)));
                 }
             }
-            for (int j = boarderWidth; j < h - boarderWidth; j++)
+            for (int j = borderWidth; j < h - borderWidth; j++)
             {
-                for (int i = boarderWidth; i < w - boarderWidth; i++)
+                for (int i = borderWidth; i < w - borderWidth; i++)
                 {
                     // Brightness runs from 0 at the top-left to near 1 at the bottom-right.
                     float addition = 0.5f*(i / (float)w)+0.5f*(j / (float)h);

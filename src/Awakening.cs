@@ -72,10 +72,10 @@ namespace Catch_A_Cold
             // The line of text shows only after frame 125, once the wipe has ended at frame 94.
             if (Frames > 125)
             {
-                string roommessage = "http://splashstudio.example";
+                string website = "http://splashstudio.example";
                 // The text is centred and placed two text heights above the bottom of the
                 // title-safe area.
-                sb.DrawString(sf, roommessage, new Vector2(sb.GraphicsDevice.Viewport.TitleSafeArea.X + (sb.GraphicsDevice.Viewport.TitleSafeArea.Width / 2) - (sf.MeasureString(roommessage).X / 2), sb.GraphicsDevice.Viewport.TitleSafeArea.Y + (sb.GraphicsDevice.Viewport.TitleSafeArea.Height) - 2 * sf.MeasureString(roommessage).Y), Color.White);
+                sb.DrawString(sf, website, new Vector2(sb.GraphicsDevice.Viewport.TitleSafeArea.X + (sb.GraphicsDevice.Viewport.TitleSafeArea.Width / 2) - (sf.MeasureString(website).X / 2), sb.GraphicsDevice.Viewport.TitleSafeArea.Y + (sb.GraphicsDevice.Viewport.TitleSafeArea.Height) - 2 * sf.MeasureString(website).Y), Color.White);
             }
             sb.End();
             base.Draw(gameTime);

@@ -127,10 +127,10 @@ namespace Catch_A_Cold
             sb.End();
             sb.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
 
-            SamplerState TexES = new SamplerState();
-            TexES.AddressU = TextureAddressMode.Wrap;
-            TexES.AddressV = TextureAddressMode.Wrap;
-            sb.GraphicsDevice.SamplerStates[0] = TexES;
+            SamplerState wrapSampler = new SamplerState();
+            wrapSampler.AddressU = TextureAddressMode.Wrap;
+            wrapSampler.AddressV = TextureAddressMode.Wrap;
+            sb.GraphicsDevice.SamplerStates[0] = wrapSampler;
             
             // Two passes, one flipped vertically, tint the wave with the first two players'
             // colours.

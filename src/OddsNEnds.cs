@@ -24,7 +24,7 @@ namespace Catch_A_Cold
         /// <param name="RotationB"></param>
         /// <param name="RectCollide"></param>
         /// <returns></returns>
-        public static bool IsColiidingPerPixel(Texture2D SpriteA, Rectangle RectA, float RotationA, Texture2D SpriteB, Rectangle RectB, float RotationB, bool RectCollide)
+        public static bool IsCollidingPerPixel(Texture2D SpriteA, Rectangle RectA, float RotationA, Texture2D SpriteB, Rectangle RectB, float RotationB, bool RectCollide)
         {
 #region Init
             // Only the horizontal ratio is used, so both sprites are scaled uniformly and the
@@ -323,12 +323,12 @@ namespace Catch_A_Cold
                 if (Storage != null && Storage.IsConnected)
                 {
                     // Open a storage container
-                    IAsyncResult ctainerresult = Storage.BeginOpenContainer(ContainerName, null, null);
+                    IAsyncResult containerResult = Storage.BeginOpenContainer(ContainerName, null, null);
                     // Wait for the WaitHandle to become signaled
-                    ctainerresult.AsyncWaitHandle.WaitOne();
-                    StorageContainer container = Storage.EndOpenContainer(ctainerresult);
+                    containerResult.AsyncWaitHandle.WaitOne();
+                    StorageContainer container = Storage.EndOpenContainer(containerResult);
                     // Close the wait handle
-                    ctainerresult.AsyncWaitHandle.Close();
+                    containerResult.AsyncWaitHandle.Close();
 
                     string filename = "Save.ta";
 
@@ -437,7 +437,7 @@ namespace Catch_A_Cold
         /// <param name="t"></param>
         /// <param name="alpha"></param>
         /// <param name="size"></param>
-        public static void ThickenBoarder(ref Color[] c, int x, int y, Color FillColor, Texture2D t, float alpha, int size)
+        public static void ThickenBorder(ref Color[] c, int x, int y, Color FillColor, Texture2D t, float alpha, int size)
         {
             // This paints up to size pixels outward in the four axis directions. Only fully
             // transparent pixels are filled, so existing content is kept. The alpha fades as

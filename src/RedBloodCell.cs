@@ -15,7 +15,7 @@ namespace Catch_A_Cold
             get
             {
                 // Texture is static and shared, so this box is the same 26-pixel square scaled,
-                // centred on Position like the drawn sprite, as IsColiidingPerPixel reads it.
+                // centred on Position like the drawn sprite, as IsCollidingPerPixel reads it.
                 return new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale));
             }
         }

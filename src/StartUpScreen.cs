@@ -96,7 +96,7 @@ namespace Catch_A_Cold
         /// <summary>
         /// Counts host settings received by a joiner.
         /// </summary>
-        int RecievedData = 0;
+        int ReceivedData = 0;
         /// <summary>
         /// Saved in the keyboard "2 Players" path and restored after the second player's colour.
         /// </summary>
@@ -174,11 +174,11 @@ namespace Catch_A_Cold
             frmTrial = new AmoebaForm(Game.GraphicsDevice, "This is only available in the full version. Press A to go to the marketplace.", new Vector2(view.TitleSafeArea.Width / 2, 100), true, MessageFont);
             // The close trigger sits in the bottom-right corner inside the border and answers to A
             // or Enter.
-            frmTrial.AddTrigger(true, Animations.ButtonA, new Vector2(frmTrial.Size.X - frmTrial.boarderWidth - Animations.ButtonA.Width, frmTrial.Size.Y - frmTrial.boarderWidth - Animations.ButtonA.Height), Animations.Messages_Trigger_Close, Buttons.A, Keys.Enter);
+            frmTrial.AddTrigger(true, Animations.ButtonA, new Vector2(frmTrial.Size.X - frmTrial.borderWidth - Animations.ButtonA.Width, frmTrial.Size.Y - frmTrial.borderWidth - Animations.ButtonA.Height), Animations.Messages_Trigger_Close, Buttons.A, Keys.Enter);
             frmTrial.OnClose += new AmoebaForm.Closed(GoToMarket);
 
             frmOnline = new AmoebaForm(Game.GraphicsDevice, "You must be connected to Xbox Live to play online.", new Vector2(view.TitleSafeArea.Width / 2, 100), true, MessageFont);
-            frmOnline.AddTrigger(true, Animations.ButtonA, new Vector2(frmOnline.Size.X - frmOnline.boarderWidth - Animations.ButtonA.Width, frmOnline.Size.Y - frmOnline.boarderWidth - Animations.ButtonA.Height), Animations.Messages_Trigger_Close, Buttons.A, Keys.Enter);
+            frmOnline.AddTrigger(true, Animations.ButtonA, new Vector2(frmOnline.Size.X - frmOnline.borderWidth - Animations.ButtonA.Width, frmOnline.Size.Y - frmOnline.borderWidth - Animations.ButtonA.Height), Animations.Messages_Trigger_Close, Buttons.A, Keys.Enter);
             frmOnline.OnClose += new AmoebaForm.Closed(CloseForm);
 
             // PrevGP is seeded so the first Update does not see buttons held at load as fresh
@@ -1398,7 +1398,7 @@ namespace Catch_A_Cold
                                                     if (values.Length >= 2 && int.TryParse(values[1], out receivedValue) && Enum.IsDefined(typeof(Difficulty), receivedValue))
                                                     {
                                                         Animations.Difficulty = (Difficulty)receivedValue;
-                                                        RecievedData++;
+                                                        ReceivedData++;
                                                     }
                                                 }
                                                 else if (values[0] == "GameMode")
@@ -1406,7 +1406,7 @@ namespace Catch_A_Cold
                                                     if (values.Length >= 2 && int.TryParse(values[1], out receivedValue) && Enum.IsDefined(typeof(Mode), receivedValue))
                                                     {
                                                         Animations.GameMode = (Mode)receivedValue;
-                                                        RecievedData++;
+                                                        ReceivedData++;
                                                     }
                                                 }
                                                 else if (values[0] == "PlayerColor")
@@ -1414,7 +1414,7 @@ namespace Catch_A_Cold
                                                     if (TryReadColor(values, out receivedColor))
                                                     {
                                                         Animations.PlayerColor[playerID] = receivedColor;
-                                                        RecievedData++;
+                                                        ReceivedData++;
                                                     }
                                                 }
                                                 else if (values[0] == "Ready")

@@ -154,7 +154,7 @@ namespace Catch_A_Cold
           Ycolumns = new int[size];
 
         bool upDown = true;//important for half of the beginning to simulate a wave
-        int PYc = 0;//previous Y column
+        int prevYColumn = 0;//previous Y column
         // j is a float that moves at a random speed, so columns can be skipped or revisited. The
         // bound size - 1 keeps the j + 1 neighbour in range.
         for (float j = 0; j < size - 1; j += speed)
@@ -169,12 +169,12 @@ namespace Catch_A_Cold
               if (Ycolumns[(int)j] > circleSize/2 || Ycolumns[(int)j] < -circleSize/2) upDown = !upDown;//going up ==? [0] is above, going down  ==? [0] is below
               speed = random.Next(50, 150) / 100f;
             }
-            Ycolumns[(int)j] = PYc + dir;
+            Ycolumns[(int)j] = prevYColumn + dir;
             // The wave is clamped two rows inside the top and bottom, so the up and down neighbour
             // writes stay in the texture.
             if (Ycolumns[(int)j] >= size / 2 - 1) Ycolumns[(int)j] = size / 2 - 2;
             else if (Ycolumns[(int)j] <= -size / 2 + 1) Ycolumns[(int)j] = -size / 2 + 2;
-            PYc = Ycolumns[(int)j];
+            prevYColumn = Ycolumns[(int)j];
           }
 
           // Once upDown has flipped, the spark only paints pixels that are still empty, so it

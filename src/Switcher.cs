@@ -42,7 +42,7 @@ namespace Catch_A_Cold
             get
             {
                 // X and Y are Position, the centre Draw puts the sprite on, which is how
-                // IsColiidingPerPixel reads a rectangle.
+                // IsCollidingPerPixel reads a rectangle.
                 return new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale));
             }
         }

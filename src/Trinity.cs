@@ -8,7 +8,7 @@ namespace Catch_A_Cold
   {
     /// <summary>
     /// X and Y are Position, the centre Draw puts the sprite on through its origin, which is how
-    /// IsColiidingPerPixel reads a rectangle.
+    /// IsCollidingPerPixel reads a rectangle.
     /// </summary>
     public Rectangle CollideRect { get { return new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale)); } }
     public static Texture2D Texture;

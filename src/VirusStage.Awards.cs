@@ -17,7 +17,7 @@ namespace Catch_A_Cold
         /// </summary>
         public Player Awarded(Player playerData, string key)
         {
-            bool fFound = false;
+            bool found = false;
             int i = 0;
             // i is kept outside the loop so that it indexes the match afterwards; when nothing
             // matches it ends at Awards.Count.
@@ -25,11 +25,11 @@ namespace Catch_A_Cold
             {
                 if (playerData.Awards[i].Title == key)
                 {
-                    fFound = true;
+                    found = true;
                     break;
                 }
             }
-            if (!fFound)
+            if (!found)
             {
                 // Each non-empty line of the bundled list is "title;description", and the title is
                 // compared with key.

@@ -564,14 +564,14 @@ namespace Catch_A_Cold
                     float textScale = (float)(8 * (((float)(Player[i].MaxPowerCounter - powerUpTime)) / Player[i].MaxPowerCounter) + 1);
                     float textWidth = MessageFont.MeasureString(powerUpText).X;
                     float textHeight = MessageFont.MeasureString(powerUpText).Y;
-                    int widthFrame = cView.TitleSafeArea.Height / 2;
+                    int halfHeight = cView.TitleSafeArea.Height / 2;
                     // With no active power-up, powerUpTime stays 0 and nothing is drawn, even
                     // though a scale was computed.
                     if (powerUpTime > 0)
                     {
                         // The label is rotated by the negated screen rotation so it reads upright
                         // after the composite step rotates the whole target.
-                        spriteBatch.DrawString(MessageFont, powerUpText, new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + widthFrame), Animations.PlayerColor[i], -(CurrentRotation + rot), new Vector2(textWidth / 2, textHeight / 2), textScale, SpriteEffects.None, 0);
+                        spriteBatch.DrawString(MessageFont, powerUpText, new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + halfHeight), Animations.PlayerColor[i], -(CurrentRotation + rot), new Vector2(textWidth / 2, textHeight / 2), textScale, SpriteEffects.None, 0);
                     }
                     spriteBatch.End();
                     if (Player[i].Flashed && Player[i].FlashTexture != null)
@@ -636,19 +636,19 @@ namespace Catch_A_Cold
                         spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
                         if (Player[i].Winner)
                         {
-                            spriteBatch.DrawString(Kooteney, "Winner", new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + cView.TitleSafeArea.Height / 2), Color.White, -(CurrentRotation + rot), new Vector2(Kooteney.MeasureString("Winner").X / 2, Kooteney.MeasureString("Winner").Y), 1, SpriteEffects.None, 0);
+                            spriteBatch.DrawString(Kootenay, "Winner", new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + cView.TitleSafeArea.Height / 2), Color.White, -(CurrentRotation + rot), new Vector2(Kootenay.MeasureString("Winner").X / 2, Kootenay.MeasureString("Winner").Y), 1, SpriteEffects.None, 0);
                         }
                         else if (Player[i].Loser)
                         {
-                            spriteBatch.DrawString(Kooteney, "Loser", new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + cView.TitleSafeArea.Height / 2), Color.White, -(CurrentRotation + rot), new Vector2(Kooteney.MeasureString("Loser").X / 2, Kooteney.MeasureString("Loser").Y), 1, SpriteEffects.None, 0);
+                            spriteBatch.DrawString(Kootenay, "Loser", new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + cView.TitleSafeArea.Height / 2), Color.White, -(CurrentRotation + rot), new Vector2(Kootenay.MeasureString("Loser").X / 2, Kootenay.MeasureString("Loser").Y), 1, SpriteEffects.None, 0);
                         }
                         else if (Player[i].GameOver)
                         {
-                            spriteBatch.DrawString(Kooteney, Player[i].LoseString, new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + cView.TitleSafeArea.Height / 2), Color.White, -(CurrentRotation + rot), new Vector2(Kooteney.MeasureString(Player[i].LoseString).X / 2, Kooteney.MeasureString(Player[i].LoseString).Y), 1, SpriteEffects.None, 0);
+                            spriteBatch.DrawString(Kootenay, Player[i].LoseString, new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + cView.TitleSafeArea.Height / 2), Color.White, -(CurrentRotation + rot), new Vector2(Kootenay.MeasureString(Player[i].LoseString).X / 2, Kootenay.MeasureString(Player[i].LoseString).Y), 1, SpriteEffects.None, 0);
                             // The origin is measured on the fixed string "Respawn in 4", so the
                             // text does not shift as the number changes. The negative Y origin
                             // places it below the lose message.
-                            spriteBatch.DrawString(MessageFont, "Respawn in " + (Player[i].TimeTilRespawn / PowerAddedFromPowers), new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + cView.TitleSafeArea.Height / 2), Color.White, -(CurrentRotation + rot), new Vector2(MessageFont.MeasureString("Respawn in 4").X / 2, -Kooteney.MeasureString(Player[i].LoseString).Y), 1, SpriteEffects.None, 0);
+                            spriteBatch.DrawString(MessageFont, "Respawn in " + (Player[i].TimeTilRespawn / PowerAddedFromPowers), new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + cView.TitleSafeArea.Height / 2), Color.White, -(CurrentRotation + rot), new Vector2(MessageFont.MeasureString("Respawn in 4").X / 2, -Kootenay.MeasureString(Player[i].LoseString).Y), 1, SpriteEffects.None, 0);
                         }
                         spriteBatch.End();
                     }

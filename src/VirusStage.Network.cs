@@ -205,12 +205,12 @@ namespace Catch_A_Cold
             // Each message is a list of parameters separated by '^', with fields inside a
             // parameter separated by '*'. A leading empty parameter, as from a message that starts
             // with '^', has no recognised tag and is skipped.
-            string[] Paramters = data.Split('^');
-            for (int i = 0; i < Paramters.Length; i++)
+            string[] Parameters = data.Split('^');
+            for (int i = 0; i < Parameters.Length; i++)
             {
                 // Field 0 is the tag. Spawn parameters carry position X, Y and then ID, plus any
                 // extra fields that kind needs. Despawn parameters are "P*Kind*ID".
-                string[] Param = Paramters[i].Split('*');
+                string[] Param = Parameters[i].Split('*');
 
                 // Each parameter is parsed inside its own try. A malformed one is dropped, and the
                 // parameters after it in the same message are still applied.

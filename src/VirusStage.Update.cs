@@ -210,10 +210,10 @@ namespace Catch_A_Cold
                                                 // not end the Update.
                                                 try
                                                 {
-                                                    string test = packetReader.ReadString();
+                                                    string data = packetReader.ReadString();
 
                                                     if (playernum != 0)
-                                                        ReadNetworkData(test, playernum);
+                                                        ReadNetworkData(data, playernum);
                                                 }
                                                 catch
                                                 {
@@ -364,12 +364,12 @@ namespace Catch_A_Cold
                                             // The object's rectangle moves from world space into
                                             // the screen space of the player's Rect by subtracting
                                             // the scroll offset.
-                                            Rectangle newlookattsr = new Rectangle((int)(RBC[k].CollideRect.X - this.Player[i].Offset.X), (int)(RBC[k].CollideRect.Y - this.Player[i].Offset.Y), RBC[k].CollideRect.Width, RBC[k].CollideRect.Height);
+                                            Rectangle screenRect = new Rectangle((int)(RBC[k].CollideRect.X - this.Player[i].Offset.X), (int)(RBC[k].CollideRect.Y - this.Player[i].Offset.Y), RBC[k].CollideRect.Width, RBC[k].CollideRect.Height);
 
                                             // A collected cell stays in the list but Collectible
                                             // goes false, so it cannot be taken twice. The last
                                             // argument differs while vacuuming.
-                                            if (RBC[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, RedBloodCell.Texture, newlookattsr, 0, !this.Player[i].Vacuuming))
+                                            if (RBC[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, RedBloodCell.Texture, screenRect, 0, !this.Player[i].Vacuuming))
                                             {
                                                 // Virus can run faster
                                                 if (this.Player[i].VirusUpgradeStage > 2)
@@ -438,12 +438,12 @@ namespace Catch_A_Cold
                                     {
                                         if ((WBC[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + WBC[k].CollideRect.Width / 2)
                                         {
-                                            Rectangle newlookattsr = new Rectangle((int)(WBC[k].CollideRect.X - this.Player[i].Offset.X), (int)(WBC[k].CollideRect.Y - this.Player[i].Offset.Y), WBC[k].CollideRect.Width, WBC[k].CollideRect.Height);
+                                            Rectangle screenRect = new Rectangle((int)(WBC[k].CollideRect.X - this.Player[i].Offset.X), (int)(WBC[k].CollideRect.Y - this.Player[i].Offset.Y), WBC[k].CollideRect.Width, WBC[k].CollideRect.Height);
 
                                             // White cells ignore Collectible against the player. A
                                             // frozen cell can still deal damage on a later frame
                                             // if the two still overlap.
-                                            if (OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, WBC[k].Texture, newlookattsr, WBC[k].Rotation, false))
+                                            if (OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, WBC[k].Texture, screenRect, WBC[k].Rotation, false))
                                             {
                                                 if (Animations.gameMenu != GameMenu.Finished)
                                                     this.Player[i].WBCHit = true;
@@ -470,7 +470,7 @@ namespace Catch_A_Cold
                                             {
                                                 if ((WBC[k].Position - aBullet.Position).Length() < aBullet.CollideRect.Width / 2 + WBC[k].CollideRect.Width / 2)
                                                 {
-                                                    if (OddsNEnds.IsColiidingPerPixel(Bullet.Texture, aBullet.CollideRect, aBullet.Rotation, WBC[k].Texture, WBC[k].CollideRect, WBC[k].Rotation, false))
+                                                    if (OddsNEnds.IsCollidingPerPixel(Bullet.Texture, aBullet.CollideRect, aBullet.Rotation, WBC[k].Texture, WBC[k].CollideRect, WBC[k].Rotation, false))
                                                     {
                                                         WBC[k].Collectible = false;
                                                         this.Player[i].WBCKilled++;
@@ -499,14 +499,14 @@ namespace Catch_A_Cold
                                             // the cell is the index X / width, wrapped by the
                                             // number of bottom textures.
                                             int move = (int)WBC[k].Position.X / background.Bottom.Width;
-                                            Texture2D cupa = background.TextureBottom[move % background.TextureBottom.Length];
+                                            Texture2D tile = background.TextureBottom[move % background.TextureBottom.Length];
 
                                             // The tile's rectangle is given by its centre point,
                                             // at half a width into the tile and half a height
                                             // above the bottom of the safe area.
-                                            if (OddsNEnds.IsColiidingPerPixel(cupa, new Rectangle((move * cupa.Width) + cupa.Width / 2,
-                                                view.TitleSafeArea.Y + view.TitleSafeArea.Height - (cupa.Height / 2), cupa.Width,
-                                                cupa.Height), 0, WBC[k].Texture, WBC[k].CollideRect, WBC[k].Rotation, false))
+                                            if (OddsNEnds.IsCollidingPerPixel(tile, new Rectangle((move * tile.Width) + tile.Width / 2,
+                                                view.TitleSafeArea.Y + view.TitleSafeArea.Height - (tile.Height / 2), tile.Width,
+                                                tile.Height), 0, WBC[k].Texture, WBC[k].CollideRect, WBC[k].Rotation, false))
                                             {
                                                 // The vertical velocity is reversed and the cell is
                                                 // moved three steps out, so it is clear of the wall
@@ -521,10 +521,10 @@ namespace Catch_A_Cold
                                             // The top tile index is wrapped by
                                             // TextureBottom.Length, so the top and bottom tile
                                             // arrays are expected to be the same length.
-                                            Texture2D cupa = background.TextureTop[move % background.TextureBottom.Length];
+                                            Texture2D tile = background.TextureTop[move % background.TextureBottom.Length];
 
-                                            if (OddsNEnds.IsColiidingPerPixel(cupa, new Rectangle((move * cupa.Width) + cupa.Width / 2,
-                                                view.TitleSafeArea.Y + cupa.Height / 2, cupa.Width, cupa.Height), 0,
+                                            if (OddsNEnds.IsCollidingPerPixel(tile, new Rectangle((move * tile.Width) + tile.Width / 2,
+                                                view.TitleSafeArea.Y + tile.Height / 2, tile.Width, tile.Height), 0,
                                                 WBC[k].Texture, WBC[k].CollideRect, WBC[k].Rotation, false))
                                             {
                                                 WBC[k].Velocity.Y *= -1;
@@ -579,9 +579,9 @@ namespace Catch_A_Cold
                                     {
                                         if ((Trinities[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + Trinities[k].CollideRect.Width / 2)
                                         {
-                                            Rectangle newlookattsr = new Rectangle((int)(Trinities[k].CollideRect.X - this.Player[i].Offset.X), (int)(Trinities[k].CollideRect.Y - this.Player[i].Offset.Y), Trinities[k].CollideRect.Width, Trinities[k].CollideRect.Height);
+                                            Rectangle screenRect = new Rectangle((int)(Trinities[k].CollideRect.X - this.Player[i].Offset.X), (int)(Trinities[k].CollideRect.Y - this.Player[i].Offset.Y), Trinities[k].CollideRect.Width, Trinities[k].CollideRect.Height);
 
-                                            if (Trinities[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, Trinity.Texture, newlookattsr, 0, !this.Player[i].Vacuuming))
+                                            if (Trinities[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, Trinity.Texture, screenRect, 0, !this.Player[i].Vacuuming))
                                             {
                                                 // Trinities only fill power from stage 2. Below that
                                                 // they are still used up on contact.
@@ -631,14 +631,14 @@ namespace Catch_A_Cold
                                     {
                                         if ((Vacuums[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + Vacuums[k].CollideRect.Width / 2)
                                         {
-                                            Rectangle newlookattsr = new Rectangle((int)(Vacuums[k].CollideRect.X - this.Player[i].Offset.X), (int)(Vacuums[k].CollideRect.Y - this.Player[i].Offset.Y), Vacuums[k].CollideRect.Width, Vacuums[k].CollideRect.Height);
+                                            Rectangle screenRect = new Rectangle((int)(Vacuums[k].CollideRect.X - this.Player[i].Offset.X), (int)(Vacuums[k].CollideRect.Y - this.Player[i].Offset.Y), Vacuums[k].CollideRect.Width, Vacuums[k].CollideRect.Height);
 
                                             // Vacuum, TimeStopper and FastTurn pickups can only be
                                             // collected from stage 2. Below that they pass through
                                             // the player untouched.
                                             if (this.Player[i].VirusUpgradeStage >= 2)
                                             {
-                                                if (Vacuums[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, Vacuums[k].Texture, newlookattsr, Vacuums[k].Rotation, !this.Player[i].Vacuuming))
+                                                if (Vacuums[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, Vacuums[k].Texture, screenRect, Vacuums[k].Rotation, !this.Player[i].Vacuuming))
                                                 {
                                                     this.Player[i].Vacuum = true;
                                                     this.Player[i].PowerMeter.Count += 30;
@@ -685,12 +685,12 @@ namespace Catch_A_Cold
                                     {
                                         if ((TimeStoppers[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + TimeStoppers[k].CollideRect.Width / 2)
                                         {
-                                            Rectangle newlookattsr = new Rectangle((int)(TimeStoppers[k].CollideRect.X - this.Player[i].Offset.X), (int)(TimeStoppers[k].CollideRect.Y - this.Player[i].Offset.Y), TimeStoppers[k].CollideRect.Width, TimeStoppers[k].CollideRect.Height);
+                                            Rectangle screenRect = new Rectangle((int)(TimeStoppers[k].CollideRect.X - this.Player[i].Offset.X), (int)(TimeStoppers[k].CollideRect.Y - this.Player[i].Offset.Y), TimeStoppers[k].CollideRect.Width, TimeStoppers[k].CollideRect.Height);
 
                                             // Virus can stop time
                                             if (this.Player[i].VirusUpgradeStage >= 2)
                                             {
-                                                if (TimeStoppers[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, TimeStoppers[k].Texture, newlookattsr, 0, !this.Player[i].Vacuuming))
+                                                if (TimeStoppers[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, TimeStoppers[k].Texture, screenRect, 0, !this.Player[i].Vacuuming))
                                                 {
                                                     this.Player[i].TimeStopper = true;
                                                     this.Player[i].PowerMeter.Count += 30;
@@ -737,11 +737,11 @@ namespace Catch_A_Cold
                                     {
                                         if ((Switchers[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + Switchers[k].CollideRect.Width / 2)
                                         {
-                                            Rectangle newlookattsr = new Rectangle((int)(Switchers[k].CollideRect.X - this.Player[i].Offset.X), (int)(Switchers[k].CollideRect.Y - this.Player[i].Offset.Y), Switchers[k].CollideRect.Width, Switchers[k].CollideRect.Height);
+                                            Rectangle screenRect = new Rectangle((int)(Switchers[k].CollideRect.X - this.Player[i].Offset.X), (int)(Switchers[k].CollideRect.Y - this.Player[i].Offset.Y), Switchers[k].CollideRect.Width, Switchers[k].CollideRect.Height);
 
                                             // Switchers are collected even while vacuuming,
                                             // because the last argument here is fixed to true.
-                                            if (Switchers[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, Switchers[k].Texture, newlookattsr, 0, true))
+                                            if (Switchers[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, Switchers[k].Texture, screenRect, 0, true))
                                             {
                                                 // A switcher only starts a new 60-count rotation
                                                 // once the previous countdown has run out. Pickups
@@ -796,10 +796,10 @@ namespace Catch_A_Cold
                                             // up speed drops.
                                             if (this.Player[i].Immunity <= 0 && (SpeedDrops[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + SpeedDrops[k].CollideRect.Width / 2)
                                             {
-                                                Rectangle newlookattsr = new Rectangle((int)(SpeedDrops[k].CollideRect.X - this.Player[i].Offset.X), (int)(SpeedDrops[k].CollideRect.Y - this.Player[i].Offset.Y), SpeedDrops[k].CollideRect.Width, SpeedDrops[k].CollideRect.Height);
+                                                Rectangle screenRect = new Rectangle((int)(SpeedDrops[k].CollideRect.X - this.Player[i].Offset.X), (int)(SpeedDrops[k].CollideRect.Y - this.Player[i].Offset.Y), SpeedDrops[k].CollideRect.Width, SpeedDrops[k].CollideRect.Height);
 
                                                 // Can't do anything different, just slightly boosts speed
-                                                if (SpeedDrops[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, SpeedDrops[k].Texture, newlookattsr, 0, false))
+                                                if (SpeedDrops[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, SpeedDrops[k].Texture, screenRect, 0, false))
                                                 {
                                                     // The speed moves a quarter of the way toward the
                                                     // drop's boost, plus a flat 1.5. With a boost of 60
@@ -887,11 +887,11 @@ namespace Catch_A_Cold
                                     {
                                         if ((FastTurns[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + FastTurns[k].CollideRect.Width / 2)
                                         {
-                                            Rectangle newlookattsr = new Rectangle((int)(FastTurns[k].CollideRect.X - this.Player[i].Offset.X), (int)(FastTurns[k].CollideRect.Y - this.Player[i].Offset.Y), FastTurns[k].CollideRect.Width, FastTurns[k].CollideRect.Height);
+                                            Rectangle screenRect = new Rectangle((int)(FastTurns[k].CollideRect.X - this.Player[i].Offset.X), (int)(FastTurns[k].CollideRect.Y - this.Player[i].Offset.Y), FastTurns[k].CollideRect.Width, FastTurns[k].CollideRect.Height);
 
                                             if (this.Player[i].VirusUpgradeStage >= 2)
                                             {
-                                                if (FastTurns[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, FastTurns[k].Texture, newlookattsr, FastTurns[k].Rotation, !this.Player[i].Vacuuming))
+                                                if (FastTurns[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, FastTurns[k].Texture, screenRect, FastTurns[k].Rotation, !this.Player[i].Vacuuming))
                                                 {
                                                     this.Player[i].FastTurn = true;
                                                     this.Player[i].PowerMeter.Count += 30;
@@ -930,9 +930,9 @@ namespace Catch_A_Cold
                                     {
                                         if ((StunRods[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + StunRods[k].CollideRect.Width / 2)
                                         {
-                                            Rectangle newlookattsr = new Rectangle((int)(StunRods[k].CollideRect.X - this.Player[i].Offset.X), (int)(StunRods[k].CollideRect.Y - this.Player[i].Offset.Y), StunRods[k].CollideRect.Width, StunRods[k].CollideRect.Height);
+                                            Rectangle screenRect = new Rectangle((int)(StunRods[k].CollideRect.X - this.Player[i].Offset.X), (int)(StunRods[k].CollideRect.Y - this.Player[i].Offset.Y), StunRods[k].CollideRect.Width, StunRods[k].CollideRect.Height);
 
-                                            if (StunRods[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, StunRods[k].Texture, newlookattsr, 0, false))
+                                            if (StunRods[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, StunRods[k].Texture, screenRect, 0, false))
                                             {
                                                 this.Player[i].Stunned = true;
 
@@ -988,7 +988,7 @@ namespace Catch_A_Cold
                                     {
                                         if ((FlashMines[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + FlashMines[k].CollideRect.Width / 2)
                                         {
-                                            Rectangle newlookattsr = new Rectangle((int)(FlashMines[k].CollideRect.X - this.Player[i].Offset.X), (int)(FlashMines[k].CollideRect.Y - this.Player[i].Offset.Y), FlashMines[k].CollideRect.Width, FlashMines[k].CollideRect.Height);
+                                            Rectangle screenRect = new Rectangle((int)(FlashMines[k].CollideRect.X - this.Player[i].Offset.X), (int)(FlashMines[k].CollideRect.Y - this.Player[i].Offset.Y), FlashMines[k].CollideRect.Width, FlashMines[k].CollideRect.Height);
 
                                             // A flash mine works over a wider radius of four
                                             // texture widths, not on sprite overlap. A player
@@ -1041,9 +1041,9 @@ namespace Catch_A_Cold
                                     // Plaque Blob Collision Detection
                                     if ((LargePlaqueBlobs[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + LargePlaqueBlobs[k].CollideRect.Width / 2)
                                     {
-                                        Rectangle newlookattsr = new Rectangle((int)(LargePlaqueBlobs[k].CollideRect.X - this.Player[i].Offset.X), (int)(LargePlaqueBlobs[k].CollideRect.Y - this.Player[i].Offset.Y), LargePlaqueBlobs[k].CollideRect.Width, LargePlaqueBlobs[k].CollideRect.Height);
+                                        Rectangle screenRect = new Rectangle((int)(LargePlaqueBlobs[k].CollideRect.X - this.Player[i].Offset.X), (int)(LargePlaqueBlobs[k].CollideRect.Y - this.Player[i].Offset.Y), LargePlaqueBlobs[k].CollideRect.Width, LargePlaqueBlobs[k].CollideRect.Height);
 
-                                        if (LargePlaqueBlobs[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, LargePlaqueBlobs[k].CollideText, newlookattsr, LargePlaqueBlobs[k].Rotation, false))
+                                        if (LargePlaqueBlobs[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, LargePlaqueBlobs[k].CollideText, screenRect, LargePlaqueBlobs[k].Rotation, false))
                                         {
                                             this.Player[i].GameOver = true;
                                             LargePlaqueBlobs[k].Velocity = Vector2.Zero;
@@ -1073,9 +1073,9 @@ namespace Catch_A_Cold
                                     // Plaque Blob Collision Detection
                                     if ((SmallPlaqueBlobs[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + SmallPlaqueBlobs[k].CollideRect.Width / 2)
                                     {
-                                        Rectangle newlookattsr = new Rectangle((int)(SmallPlaqueBlobs[k].CollideRect.X - this.Player[i].Offset.X), (int)(SmallPlaqueBlobs[k].CollideRect.Y - this.Player[i].Offset.Y), SmallPlaqueBlobs[k].CollideRect.Width, SmallPlaqueBlobs[k].CollideRect.Height);
+                                        Rectangle screenRect = new Rectangle((int)(SmallPlaqueBlobs[k].CollideRect.X - this.Player[i].Offset.X), (int)(SmallPlaqueBlobs[k].CollideRect.Y - this.Player[i].Offset.Y), SmallPlaqueBlobs[k].CollideRect.Width, SmallPlaqueBlobs[k].CollideRect.Height);
 
-                                        if (SmallPlaqueBlobs[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, SmallPlaqueBlobs[k].Texture, newlookattsr, SmallPlaqueBlobs[k].Rotation, false))
+                                        if (SmallPlaqueBlobs[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, SmallPlaqueBlobs[k].Texture, screenRect, SmallPlaqueBlobs[k].Rotation, false))
                                         {
                                             this.Player[i].GameOver = true;
                                             SmallPlaqueBlobs[k].Frozen = true;
@@ -1087,11 +1087,11 @@ namespace Catch_A_Cold
                                     if (SmallPlaqueBlobs[k].Position.Y + SmallPlaqueBlobs[k].CollideRect.Height / 2 > view.TitleSafeArea.Y + view.TitleSafeArea.Height - background.Bottom.Height)
                                     {
                                         int move = (int)SmallPlaqueBlobs[k].Position.X / background.Bottom.Width;
-                                        Texture2D cupa = background.TextureBottom[move % background.TextureBottom.Length];
+                                        Texture2D tile = background.TextureBottom[move % background.TextureBottom.Length];
 
-                                        if (OddsNEnds.IsColiidingPerPixel(cupa, new Rectangle((move * cupa.Width) + cupa.Width / 2,
-                                            view.TitleSafeArea.Y + view.TitleSafeArea.Height - (cupa.Height / 2), cupa.Width,
-                                            cupa.Height), 0, SmallPlaqueBlobs[k].Texture, SmallPlaqueBlobs[k].CollideRect, SmallPlaqueBlobs[k].Rotation, false))
+                                        if (OddsNEnds.IsCollidingPerPixel(tile, new Rectangle((move * tile.Width) + tile.Width / 2,
+                                            view.TitleSafeArea.Y + view.TitleSafeArea.Height - (tile.Height / 2), tile.Width,
+                                            tile.Height), 0, SmallPlaqueBlobs[k].Texture, SmallPlaqueBlobs[k].CollideRect, SmallPlaqueBlobs[k].Rotation, false))
                                         {
                                             SmallPlaqueBlobs[k].Velocity.Y *= -1;
                                             SmallPlaqueBlobs[k].Position = SmallPlaqueBlobs[k].Position + (SmallPlaqueBlobs[k].Velocity * 3);
@@ -1100,10 +1100,10 @@ namespace Catch_A_Cold
                                     else if (SmallPlaqueBlobs[k].Position.Y - SmallPlaqueBlobs[k].CollideRect.Height / 2 < view.TitleSafeArea.Y + background.Top.Height)
                                     {
                                         int move = (int)SmallPlaqueBlobs[k].Position.X / background.Bottom.Width;
-                                        Texture2D cupa = background.TextureTop[move % background.TextureBottom.Length];
+                                        Texture2D tile = background.TextureTop[move % background.TextureBottom.Length];
 
-                                        if (OddsNEnds.IsColiidingPerPixel(cupa, new Rectangle((move * cupa.Width) + cupa.Width / 2,
-                                            view.TitleSafeArea.Y + cupa.Height / 2, cupa.Width, cupa.Height), 0, SmallPlaqueBlobs[k].Texture, SmallPlaqueBlobs[k].CollideRect, SmallPlaqueBlobs[k].Rotation, false))
+                                        if (OddsNEnds.IsCollidingPerPixel(tile, new Rectangle((move * tile.Width) + tile.Width / 2,
+                                            view.TitleSafeArea.Y + tile.Height / 2, tile.Width, tile.Height), 0, SmallPlaqueBlobs[k].Texture, SmallPlaqueBlobs[k].CollideRect, SmallPlaqueBlobs[k].Rotation, false))
                                         {
                                             SmallPlaqueBlobs[k].Velocity.Y *= -1;
                                             SmallPlaqueBlobs[k].Position = SmallPlaqueBlobs[k].Position + (SmallPlaqueBlobs[k].Velocity * 3);
@@ -1137,10 +1137,10 @@ namespace Catch_A_Cold
                                     {
                                         if ((AminoAcids[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + AminoAcids[k].CollideRect.Width / 2)
                                         {
-                                            Rectangle newlookattsr = new Rectangle((int)(AminoAcids[k].CollideRect.X - this.Player[i].Offset.X), (int)(AminoAcids[k].CollideRect.Y - this.Player[i].Offset.Y), AminoAcids[k].CollideRect.Width, AminoAcids[k].CollideRect.Height);
+                                            Rectangle screenRect = new Rectangle((int)(AminoAcids[k].CollideRect.X - this.Player[i].Offset.X), (int)(AminoAcids[k].CollideRect.Y - this.Player[i].Offset.Y), AminoAcids[k].CollideRect.Width, AminoAcids[k].CollideRect.Height);
 
-                                            if (AminoAcids[k].Collectible && OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation,
-                                                AminoAcid.Animation[(int)AminoAcids[k].Frame], newlookattsr, 0, !this.Player[i].Vacuuming))
+                                            if (AminoAcids[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation,
+                                                AminoAcid.Animation[(int)AminoAcids[k].Frame], screenRect, 0, !this.Player[i].Vacuuming))
                                             {
                                                 this.Player[i].Speed += 9;
                                                 AminoAcids[k].Collectible = false;
@@ -1190,7 +1190,7 @@ namespace Catch_A_Cold
                                     // safe area. An overlap of the player's Rect with the bottom
                                     // wall texture triggers the death.
                                     if (this.Player[i].Rect.Center.Y <= view.TitleSafeArea.Y + view.TitleSafeArea.Height 
-                                        && !OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation,
+                                        && !OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation,
                                             background.Bottom, background.BottomRect, 0, false) && !this.Player[i].GameOver)
                                     {
                                         if (!(i >= 1 && (Animations.GameType == GameType.XboxLiveHost || Animations.GameType == GameType.XboxLiveJoin)))
@@ -1205,7 +1205,7 @@ namespace Catch_A_Cold
                                 else if (this.Player[i].Rect.Center.Y - this.Player[i].Rect.Width / 2 * (float)Math.Sin(MathHelper.ToRadians(22.5f)) < view.TitleSafeArea.Y + background.Top.Height)
                                 {
                                     if (this.Player[i].Rect.Center.Y >= view.TitleSafeArea.Y &&
-                                        !OddsNEnds.IsColiidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation,
+                                        !OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation,
                                             background.Top, background.TopRect, 0, false) && !this.Player[i].GameOver)
                                     {
                                         if (!(i >= 1 && (Animations.GameType == GameType.XboxLiveHost || Animations.GameType == GameType.XboxLiveJoin)))
@@ -1845,7 +1845,7 @@ namespace Catch_A_Cold
                                     // IEEERemainder returns a value from -15 to 15, not 0 to 29.
                                     // Frame 31 gives 1 and frame 20 gives -10, so the 0..5 window
                                     // below is 6 frames out of every 30.
-                                    int test = (int)Math.IEEERemainder(SinglePlayerFrame, 30d);
+                                    int blink = (int)Math.IEEERemainder(SinglePlayerFrame, 30d);
 
                                     if (Animations.SinglePlayerLevel == SinglePlayerLevel.I)
                                     {
@@ -1857,7 +1857,7 @@ namespace Catch_A_Cold
 
                                         // The virus is drawn for a short flash in each 30-frame
                                         // cycle and is fully transparent the rest of the time.
-                                        if (test >= 0 && test <= 5)
+                                        if (blink >= 0 && blink <= 5)
                                         {
                                             this.Player[0].FillColor = new Color(.2f, .2f, .2f, 1);
                                         }
@@ -1874,7 +1874,7 @@ namespace Catch_A_Cold
                                         if (NewWBCChance != 0 && random.Next(0, (int)(NewWBCChance * (20 / this.Player[0].Speed))) == 0)
                                             LoadWBC(this.Player[0]);
 
-                                        if (test >= 0 && test <= 3)
+                                        if (blink >= 0 && blink <= 3)
                                         {
                                             this.Player[0].FillColor = new Color(0, 0, 0, 255);
                                         }
@@ -1898,7 +1898,7 @@ namespace Catch_A_Cold
                                 if (Animations.GameType == GameType.SinglePlayer && Animations.SinglePlayerGameType == SinglePlayerGameType.TopSpeed)
                                 {
                                     NewWBCChance = 200;
-                                    int bruh = 0;
+                                    int spacing = 0;
                                     int g = 1;
                                     // At high speed one roll per frame is not enough to keep drops
                                     // coming, so the loop adds rolls. With a chance of 60 and
@@ -1909,7 +1909,7 @@ namespace Catch_A_Cold
                                         // This is the inverse of the per-roll odds scaled by 2.
                                         // Below it is capped at 1 to pick a height, and it also
                                         // sets the spacing of drops spawned in the same frame.
-                                        float test = 2f / (NewAminoAcidChance * (20 / this.Player[0].Speed) / 6f);
+                                        float inverseOdds = 2f / (NewAminoAcidChance * (20 / this.Player[0].Speed) / 6f);
 
                                         if (NewAminoAcidChance != 0 && random.Next(0, (int)(NewAminoAcidChance * (20 / this.Player[0].Speed)) / 6) == 0)
                                         {
@@ -1932,11 +1932,11 @@ namespace Catch_A_Cold
                                             // Drops spawn one and a half safe-area widths ahead of
                                             // the player, out of view, so they are never seen
                                             // popping in.
-                                            newspeeddrop.Position.X = this.Player[0].Offset.X + this.view.TitleSafeArea.Width * 1.5f + bruh;
+                                            newspeeddrop.Position.X = this.Player[0].Offset.X + this.view.TitleSafeArea.Width * 1.5f + spacing;
                                             // The height is kept between the inner edges of the
                                             // top and bottom walls, inset by the drop's own
                                             // height, so a drop never overlaps the wall art.
-                                            newspeeddrop.Position.Y = TopSpeed.ReturnNewPosition(Math.Min(test, 1f), this.view.TitleSafeArea.Y + background.Top.Height + newspeeddrop.CollideRect.Height, this.view.TitleSafeArea.Y + this.view.TitleSafeArea.Height - (background.Top.Height + newspeeddrop.CollideRect.Height)).Y;
+                                            newspeeddrop.Position.Y = TopSpeed.ReturnNewPosition(Math.Min(inverseOdds, 1f), this.view.TitleSafeArea.Y + background.Top.Height + newspeeddrop.CollideRect.Height, this.view.TitleSafeArea.Y + this.view.TitleSafeArea.Height - (background.Top.Height + newspeeddrop.CollideRect.Height)).Y;
 
                                             SpeedDrops.Add(newspeeddrop);
 
@@ -1972,9 +1972,9 @@ namespace Catch_A_Cold
                                         }
 
                                         // Each extra drop spawned this frame is shifted further
-                                        // right. In the Speed 400 example, test is 4, so each drop
+                                        // right. In the Speed 400 example, inverseOdds is 4, so each drop
                                         // sits 100*g units ahead of the first.
-                                        bruh = g * (int)(this.Player[0].Speed / test);
+                                        spacing = g * (int)(this.Player[0].Speed / inverseOdds);
                                         g++;
                                     }
                                     while (NewAminoAcidChance * (20 / this.Player[0].Speed) / 6f < 2f / g);
@@ -2144,8 +2144,8 @@ namespace Catch_A_Cold
                                     // used during play, and with any player ID.
                                     if (!networkGamer.IsLocal)
                                     {
-                                        string test = packetReader.ReadString();
-                                        ReadNetworkData(test, Animations.FindPlayerID(networkGamer.Tag as string));
+                                        string data = packetReader.ReadString();
+                                        ReadNetworkData(data, Animations.FindPlayerID(networkGamer.Tag as string));
                                     }
                                 }
                             }

@@ -21,7 +21,7 @@ namespace Catch_A_Cold
         public event ToMainMenu MainMenu;
 
         #region Constants
-        private const int DistanceBeforeDestoryed = 30000;
+        private const int DistanceBeforeDestroyed = 30000;
         private const int PowerAddedFromPowers = 30;
         private const int GameOverCounterMax = 25;
         private const int SwitchingTime = 60;
@@ -113,7 +113,7 @@ namespace Catch_A_Cold
         bool isPaused;
 
         Effect effect;
-        SpriteFont Kooteney;
+        SpriteFont Kootenay;
 
         int Players = 2;
 
@@ -432,7 +432,7 @@ namespace Catch_A_Cold
 #endif
             Animations.ScaleFactor = 1F;
             effect = Game.Content.Load<Effect>("Effects");
-            Kooteney = Game.Content.Load<SpriteFont>("Kootenay");
+            Kootenay = Game.Content.Load<SpriteFont>("Kootenay");
             ViralSong[0] = Game.Content.Load<Song>("Lemmon1");
             ViralSong[1] = Game.Content.Load<Song>("Lemmon4");
             loadPercent += 4;
@@ -542,7 +542,7 @@ namespace Catch_A_Cold
             // The disconnect message is built here once. Its close handler, SessionEnded, returns
             // to the main menu.
             frmSessionEnded = new AmoebaForm(Game.GraphicsDevice, "The Xbox Live session has been disconnected.", new Vector2(view.TitleSafeArea.Width / 2, 100), true, MessageFont);
-            frmSessionEnded.AddTrigger(true, Animations.ButtonA, new Vector2(frmSessionEnded.Size.X - frmSessionEnded.boarderWidth - Animations.ButtonA.Width, frmSessionEnded.Size.Y - frmSessionEnded.boarderWidth - Animations.ButtonA.Height), new Trigger.Activate(Animations.Messages_Trigger_Close), Buttons.A, Keys.Enter);
+            frmSessionEnded.AddTrigger(true, Animations.ButtonA, new Vector2(frmSessionEnded.Size.X - frmSessionEnded.borderWidth - Animations.ButtonA.Width, frmSessionEnded.Size.Y - frmSessionEnded.borderWidth - Animations.ButtonA.Height), new Trigger.Activate(Animations.Messages_Trigger_Close), Buttons.A, Keys.Enter);
             frmSessionEnded.OnClose += new AmoebaForm.Closed(SessionEnded);
             for (int i = 0; i < Players; i++)
             {

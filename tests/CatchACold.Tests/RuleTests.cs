@@ -72,10 +72,10 @@ namespace Catch_A_Cold.Tests
             Texture2D opaque = Solid(16, 255), clear = Solid(16, 0);
             Rectangle a = new Rectangle(100, 100, 16, 16), near = new Rectangle(108, 100, 16, 16), far = new Rectangle(300, 100, 16, 16);
 
-            Assert.True(OddsNEnds.IsColiidingPerPixel(clear, a, 0, clear, near, 0, true));
-            Assert.False(OddsNEnds.IsColiidingPerPixel(clear, a, 0, opaque, near, 0, false));
-            Assert.True(OddsNEnds.IsColiidingPerPixel(opaque, a, 0, opaque, near, MathHelper.PiOver4, false));
-            Assert.False(OddsNEnds.IsColiidingPerPixel(opaque, a, 0, opaque, far, 0, true));
+            Assert.True(OddsNEnds.IsCollidingPerPixel(clear, a, 0, clear, near, 0, true));
+            Assert.False(OddsNEnds.IsCollidingPerPixel(clear, a, 0, opaque, near, 0, false));
+            Assert.True(OddsNEnds.IsCollidingPerPixel(opaque, a, 0, opaque, near, MathHelper.PiOver4, false));
+            Assert.False(OddsNEnds.IsCollidingPerPixel(opaque, a, 0, opaque, far, 0, true));
         }
 
         [Fact]
