@@ -152,7 +152,7 @@ namespace Catch_A_Cold
                 // Zoom factor for the statistic being revealed. It is 1 when GameOverCounter
                 // equals GameOverCounterMax and grows by 10 for every 25 counts of difference, so
                 // a difference of 25 gives 11.
-                float textScale = (float)(10 * ((GameOverCounterMax - GameOverCounter) / (float)25) + 1f);
+                float textScale = (float)(10 * ((GameOverCounterMax - GameOverCounter) / (float)GameOverCounterMax) + 1f);
                 for (int j = 0; j < Players; j++)
                 {
                     // Record and award bookkeeping runs only while Saved is false. Saved is set
@@ -187,10 +187,10 @@ namespace Catch_A_Cold
                                         playerData[i].Deaths.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
                                 // Stored in the same units the results screen shows: divided by
-                                // PowerAddedFromPowers and labelled seconds.
-                                if (playerData[i].SecondsStunned.Score < Player[j].SecondsStunned / PowerAddedFromPowers)
+                                // the 30 updates a second and labelled seconds.
+                                if (playerData[i].SecondsStunned.Score < Player[j].SecondsStunned / 30)
                                 {
-                                    playerData[i].SecondsStunned.Score = Player[j].SecondsStunned / PowerAddedFromPowers;
+                                    playerData[i].SecondsStunned.Score = Player[j].SecondsStunned / 30;
                                     if (Gamer.SignedInGamers[Player[j].PlayerIndex] != null)
                                         playerData[i].SecondsStunned.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
@@ -206,9 +206,9 @@ namespace Catch_A_Cold
                                     if (Gamer.SignedInGamers[Player[j].PlayerIndex] != null)
                                         playerData[i].DNACollected.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
-                                if (playerData[i].SurvivalStreak.Score < Player[j].LongestSurvivalStreak / PowerAddedFromPowers)
+                                if (playerData[i].SurvivalStreak.Score < Player[j].LongestSurvivalStreak / 30)
                                 {
-                                    playerData[i].SurvivalStreak.Score = Player[j].LongestSurvivalStreak / PowerAddedFromPowers;
+                                    playerData[i].SurvivalStreak.Score = Player[j].LongestSurvivalStreak / 30;
                                     if (Gamer.SignedInGamers[Player[j].PlayerIndex] != null)
                                         playerData[i].SurvivalStreak.Player = Gamer.SignedInGamers[Player[j].PlayerIndex].Gamertag;
                                 }
@@ -265,8 +265,8 @@ namespace Catch_A_Cold
                         if (Player[j].Deaths == 0)
                             playerData[j] = Awarded(playerData[j], "Untouchable");
                         // The threshold applies to the streak after dividing by
-                        // PowerAddedFromPowers, the same value shown as "s Survival Streak".
-                        if (Player[j].LongestSurvivalStreak / PowerAddedFromPowers > 500)
+                        // 30, the same value shown as "s Survival Streak".
+                        if (Player[j].LongestSurvivalStreak / 30 > 500)
                             playerData[j] = Awarded(playerData[j], "Longevity");
                         if (Player[j].Winner && Player[j].PowerUpsUsed == 0 && Players > 1)
                             playerData[j] = Awarded(playerData[j], "Pure Talent");
@@ -282,7 +282,7 @@ namespace Catch_A_Cold
                             playerData[j] = Awarded(playerData[j], "Bronze Victor");
                         if (playerData[j].Wins == 10)
                             playerData[j] = Awarded(playerData[j], "Silver Victor");
-                        if (playerData[j].Wins == GameOverCounterMax)
+                        if (playerData[j].Wins == 25)
                             playerData[j] = Awarded(playerData[j], "Gold Victor");
                         if (playerData[j].Wins == 50)
                             playerData[j] = Awarded(playerData[j], "Platinum Victor");
@@ -374,10 +374,10 @@ namespace Catch_A_Cold
                     (int)Player[j].Offset.X + "nm travelled",
                     Player[j].TotalRBCs + " RBC Collected",
                     Player[j].Deaths + " Deaths",
-                    Player[j].SecondsStunned / PowerAddedFromPowers + "s Stunned",
+                    Player[j].SecondsStunned / 30 + "s Stunned",
                     Player[j].PowerUpsUsed + " Power Ups",
                     Player[j].TotalDNA + " DNA Collected",
-                    Player[j].LongestSurvivalStreak / PowerAddedFromPowers + "s Survival Streak",
+                    Player[j].LongestSurvivalStreak / 30 + "s Survival Streak",
                     (int)(Player[j].TopSpeed * 30) + "nm/s Top Speed",
                     winStatus,
                     NA
@@ -648,7 +648,7 @@ namespace Catch_A_Cold
                             // The origin is measured on the fixed string "Respawn in 4", so the
                             // text does not shift as the number changes. The negative Y origin
                             // places it below the lose message.
-                            spriteBatch.DrawString(MessageFont, "Respawn in " + (Player[i].TimeTilRespawn / PowerAddedFromPowers), new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + cView.TitleSafeArea.Height / 2), Color.White, -(CurrentRotation + rot), new Vector2(MessageFont.MeasureString("Respawn in 4").X / 2, -Kootenay.MeasureString(Player[i].LoseString).Y), 1, SpriteEffects.None, 0);
+                            spriteBatch.DrawString(MessageFont, "Respawn in " + (Player[i].TimeTilRespawn / 30), new Vector2(cView.TitleSafeArea.X + cView.TitleSafeArea.Width / 2, cView.TitleSafeArea.Y + cView.TitleSafeArea.Height / 2), Color.White, -(CurrentRotation + rot), new Vector2(MessageFont.MeasureString("Respawn in 4").X / 2, -Kootenay.MeasureString(Player[i].LoseString).Y), 1, SpriteEffects.None, 0);
                         }
                         spriteBatch.End();
                     }
@@ -679,7 +679,7 @@ namespace Catch_A_Cold
                 {
                     // Switch animation: SwitchCount 60 gives 0, 30 gives π/4, and 0 gives π/2, a
                     // quarter turn over 60 counts.
-                    rot = ((60f - SwitchCount) / 60f) * MathHelper.PiOver2;
+                    rot = ((SwitchingTime - SwitchCount) / SwitchingTime) * MathHelper.PiOver2;
                 }
                 for (int i = 0; i < Players; i++)
                 {

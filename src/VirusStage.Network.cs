@@ -241,7 +241,7 @@ namespace Catch_A_Cold
                             // Above upgrade stage 2, each RBC turns into speed instead of filling
                             // the meter.
                             if (Player[ID].VirusUpgradeStage > 2)
-                                Player[ID].Speed += 6f;
+                                Player[ID].Speed += RedBloodCellBoost;
                             else
                             {
                                 //update the attribute progress bar
@@ -295,8 +295,8 @@ namespace Catch_A_Cold
                                     v.Collectible = false;
 
                             Player[ID].Vacuum = true;
-                            Player[ID].PowerMeter.Count += 30f;
-                            Player[ID].Power += 30f;
+                            Player[ID].PowerMeter.Count += PowerAddedFromPowers;
+                            Player[ID].Power += PowerAddedFromPowers;
                         }
 
                         //TimeStopper
@@ -307,8 +307,8 @@ namespace Catch_A_Cold
                                     t.Collectible = false;
 
                             Player[ID].TimeStopper = true;
-                            Player[ID].PowerMeter.Count += 30f;
-                            Player[ID].Power += 30f;
+                            Player[ID].PowerMeter.Count += PowerAddedFromPowers;
+                            Player[ID].Power += PowerAddedFromPowers;
                         }
 
                         //Switch
@@ -323,7 +323,7 @@ namespace Catch_A_Cold
                             if (SwitchCount <= 0)
                             {
                                 Switching = true;
-                                SwitchCount = 60;
+                                SwitchCount = SwitchingTime;
                             }
                         }
 
@@ -356,8 +356,8 @@ namespace Catch_A_Cold
                                     f.Collectible = false;
 
                             Player[ID].FastTurn = true;
-                            Player[ID].PowerMeter.Count += 30f;
-                            Player[ID].Power += 30f;
+                            Player[ID].PowerMeter.Count += PowerAddedFromPowers;
+                            Player[ID].Power += PowerAddedFromPowers;
                         }
 
                         //StunRod
@@ -400,7 +400,7 @@ namespace Catch_A_Cold
                                     am.Collectible = false;
 
                             Player[ID].TotalDNA++;
-                            Player[ID].Speed += 9f;
+                            Player[ID].Speed += AminoAcidBoost;
                         }
                     }
 

@@ -375,7 +375,7 @@ namespace Catch_A_Cold
                                                 if (this.Player[i].VirusUpgradeStage > 2)
                                                 {
                                                     if (!(Animations.GameType == GameType.SinglePlayer && Animations.SinglePlayerGameType == SinglePlayerGameType.Blind))
-                                                        this.Player[i].Speed += 6;
+                                                        this.Player[i].Speed += RedBloodCellBoost;
                                                 }
                                                 else
                                                 {
@@ -641,8 +641,8 @@ namespace Catch_A_Cold
                                                 if (Vacuums[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, Vacuums[k].Texture, screenRect, Vacuums[k].Rotation, !this.Player[i].Vacuuming))
                                                 {
                                                     this.Player[i].Vacuum = true;
-                                                    this.Player[i].PowerMeter.Count += 30;
-                                                    this.Player[i].Power += 30;
+                                                    this.Player[i].PowerMeter.Count += PowerAddedFromPowers;
+                                                    this.Player[i].Power += PowerAddedFromPowers;
 
                                                     Vacuums[k].Collectible = false;
                                                     if (Animations.gameMenu != GameMenu.Finished)
@@ -693,8 +693,8 @@ namespace Catch_A_Cold
                                                 if (TimeStoppers[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, TimeStoppers[k].Texture, screenRect, 0, !this.Player[i].Vacuuming))
                                                 {
                                                     this.Player[i].TimeStopper = true;
-                                                    this.Player[i].PowerMeter.Count += 30;
-                                                    this.Player[i].Power += 30;
+                                                    this.Player[i].PowerMeter.Count += PowerAddedFromPowers;
+                                                    this.Player[i].Power += PowerAddedFromPowers;
 
                                                     TimeStoppers[k].Collectible = false;
                                                     if (Animations.gameMenu != GameMenu.Finished)
@@ -749,7 +749,7 @@ namespace Catch_A_Cold
                                                 if (SwitchCount <= 0)
                                                 {
                                                     Switching = true;
-                                                    SwitchCount = 60;
+                                                    SwitchCount = SwitchingTime;
                                                 }
 
                                                 Switchers[k].Collectible = false;
@@ -894,8 +894,8 @@ namespace Catch_A_Cold
                                                 if (FastTurns[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation, FastTurns[k].Texture, screenRect, FastTurns[k].Rotation, !this.Player[i].Vacuuming))
                                                 {
                                                     this.Player[i].FastTurn = true;
-                                                    this.Player[i].PowerMeter.Count += 30;
-                                                    this.Player[i].Power += 30;
+                                                    this.Player[i].PowerMeter.Count += PowerAddedFromPowers;
+                                                    this.Player[i].Power += PowerAddedFromPowers;
 
                                                     FastTurns[k].Collectible = false;
                                                     if (Animations.gameMenu != GameMenu.Finished)
@@ -1142,7 +1142,7 @@ namespace Catch_A_Cold
                                             if (AminoAcids[k].Collectible && OddsNEnds.IsCollidingPerPixel(this.Player[i].Texture, this.Player[i].Rect, this.Player[i].Rotation,
                                                 AminoAcid.Animation[(int)AminoAcids[k].Frame], screenRect, 0, !this.Player[i].Vacuuming))
                                             {
-                                                this.Player[i].Speed += 9;
+                                                this.Player[i].Speed += AminoAcidBoost;
                                                 AminoAcids[k].Collectible = false;
                                                 if (Animations.gameMenu != GameMenu.Finished)
                                                 {
@@ -2035,11 +2035,11 @@ namespace Catch_A_Cold
                                     LoadFlashMine(lp);
 
                                 // Small plaque either appears at random while no launch is under
-                                // way, or during a launch every PowerAddedFromPowers frames. That
+                                // way, or during a launch every 30 frames. That
                                 // second case only applies once the frame count is above
-                                // SwitchingTime and no higher than 300.
+                                // 60 and no higher than 300.
                                 if ((!PlaqueLaunching && PlaqueLaunchChance != 0 && random.Next(0, (int)(PlaqueLaunchChance * (20 / lp.Speed))) == 0)
-                                    || (PlaqueLaunching && PlaqueLaunchingFrame % PowerAddedFromPowers == 0 && PlaqueLaunchingFrame != 0 && PlaqueLaunchingFrame > SwitchingTime
+                                    || (PlaqueLaunching && PlaqueLaunchingFrame % 30 == 0 && PlaqueLaunchingFrame != 0 && PlaqueLaunchingFrame > 60
                                         && PlaqueLaunchingFrame <= 300))
                                 {
                                     LoadSmallPlaqueBlob(lp);

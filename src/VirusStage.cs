@@ -62,7 +62,7 @@ namespace Catch_A_Cold
         }
         private int MaxBulletCounter
         {
-            get { if (Animations.SinglePlayerLevel == SinglePlayerLevel.I) return 15; else if (Animations.SinglePlayerLevel == SinglePlayerLevel.II) return 20; else return GameOverCounterMax; }
+            get { if (Animations.SinglePlayerLevel == SinglePlayerLevel.I) return 15; else if (Animations.SinglePlayerLevel == SinglePlayerLevel.II) return 20; else return 25; }
         }
         private int TargetWBCDestroy
         {
