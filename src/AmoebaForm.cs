@@ -151,7 +151,6 @@ namespace Catch_A_Cold
             sb.DrawString(font, Title2, v2, Color.Cyan);
             // The width of Title2 sets how far the left and right choices sit from the centre.
             int TitleWidth = (int)font.MeasureString(Title2).X;
-            int TitleHeightHalf = (int)font.MeasureString(Title1).Y;
             // Draw Item 1
             Color LeftColor = Color.White;
             if (LeftSelected)

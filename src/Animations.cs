@@ -33,12 +33,11 @@ namespace Catch_A_Cold
         /// </summary>
         public static int FindPlayerID(string Key)
         {
-            string Key2 = Key;
             int PlayerID = 0;
             bool Found = false;
             for (int i = 1; i < PlayerColor.Length;i++)
             {
-                if (Key2 == PlayerKeys[i])
+                if (Key == PlayerKeys[i])
                 {
                     PlayerID = i;
                     Found = true;
@@ -51,7 +50,7 @@ namespace Catch_A_Cold
                 {
                     if (PlayerKeys[ID] == null)
                     {
-                        PlayerKeys[ID] = Key2;
+                        PlayerKeys[ID] = Key;
                         PlayerID = ID;
                         break;
                     }

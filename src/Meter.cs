@@ -92,7 +92,6 @@ namespace Catch_A_Cold
                     darken = false;
                 }
             }
-            Viewport viewport = graphics.Viewport;
             sb.Draw(Texture, new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * 2 * Scale), (int)(Texture.Height * Scale)), FillColor);
         }
 

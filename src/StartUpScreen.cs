@@ -1456,8 +1456,6 @@ namespace Catch_A_Cold
                     }
                     GamePadState gp = GamePad.GetState(Animations.playerIndex[CurrentPlayer]);
 
-                    // Unused copy of CurrentPlayer.
-                    int current = CurrentPlayer;
                     if (gp.ThumbSticks.Left.X < -.15f)
                     {
                         if (CurrentDifficulty > 0) MovingUp = true;
@@ -1650,7 +1648,6 @@ namespace Catch_A_Cold
                     }
                     GamePadState gp = GamePad.GetState(Animations.playerIndex[CurrentPlayer]);
 
-                    int current = CurrentPlayer;
                     // This screen only starts a slide when one is not already running in that
                     // direction.
                     if (gp.ThumbSticks.Left.X < -.15f && !MovingUp)

@@ -96,7 +96,6 @@ namespace Catch_A_Cold
           {
             for (Vector2 v2 = new Vector2(x - (size / 2), y - (size / 2)); v2.Y >= 0; v2.Y--)//first start half a side
             {
-              Vector2 v = new Vector2(v2.Length(), 0);
               float i = (float)(1.0f - ((v2.Y - 0) / (y - size / 2)));//alpha
               // The index assumes the point lies within the size×(size+1) buffer; points outside
               // it would throw.
@@ -133,7 +132,6 @@ namespace Catch_A_Cold
           {
             for (Vector2 v2 = new Vector2(x - (size / 2), y - (size / 2)); v2.Y <= 0; v2.Y++)//first start half a side
             {
-              Vector2 v = new Vector2(v2.Length(), 0);
               float i = (float)(1.0f - ((v2.Y - 0) / (y - size / 2)));//alpha
               colorData[(int)v2.X + size / 2 + ((int)v2.Y + size / 2) * texture.Width] = new Color(c.R / 255f, c.G / 255f, c.B / 255f, i);
             }

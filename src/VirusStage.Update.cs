@@ -988,8 +988,6 @@ namespace Catch_A_Cold
                                     {
                                         if ((FlashMines[k].Position - this.Player[i].Offset - this.Player[i].Position).Length() < this.Player[i].Rect.Width / 2 + FlashMines[k].CollideRect.Width / 2)
                                         {
-                                            Rectangle screenRect = new Rectangle((int)(FlashMines[k].CollideRect.X - this.Player[i].Offset.X), (int)(FlashMines[k].CollideRect.Y - this.Player[i].Offset.Y), FlashMines[k].CollideRect.Width, FlashMines[k].CollideRect.Height);
-
                                             // A flash mine works over a wider radius of four
                                             // texture widths, not on sprite overlap. A player
                                             // already flashed is not flashed again.

@@ -121,7 +121,6 @@ namespace Catch_A_Cold
                 for (float i = 0; i < 180; i++)
                 {
                     float rad = i / 180 * (float)Math.PI;
-                    float tempSize = size * (float)Math.PI;
                     int pass = 0;
                     DualAnswer dual = new DualAnswer();
 
