@@ -73,7 +73,7 @@ namespace Catch_A_Cold
         string NetworkStatus = "";
         string HostName;
         int CurrentPlayer;
-        int CurrentDifficulty = 0;
+        int CurrentChoice = 0;
         Effect effect;
         int currentButton = 0;
         bool MovingLeft = false;
@@ -679,7 +679,7 @@ namespace Catch_A_Cold
                 else if (ShowSinglePlayer)
                 {
                     // Same slide scheme as the main menu: 20 per frame, 15 frames to move one
-                    // entry. Here the index is CurrentDifficulty, which every sub-menu reuses as
+                    // entry. Here the index is CurrentChoice, which every sub-menu uses as
                     // its generic cursor.
                     if (MovingUp)
                     {
@@ -688,7 +688,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingUp = false;
-                            CurrentDifficulty--;
+                            CurrentChoice--;
                         }
                     }
                     else if (MovingDown)
@@ -698,7 +698,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingDown = false;
-                            CurrentDifficulty++;
+                            CurrentChoice++;
                         }
                     }
                     // Reaching exactly 0 after a partial reversal cancels the slide without
@@ -712,36 +712,36 @@ namespace Catch_A_Cold
                     GamePadState gp = GamePad.GetState(index);
                     if (gp.ThumbSticks.Left.X < -.15f)
                     {
-                        if (CurrentDifficulty > 0) MovingUp = true;
+                        if (CurrentChoice > 0) MovingUp = true;
                     }
                     else if (gp.ThumbSticks.Left.X > .15f)
                     {
                         // Since SinglePlayerStrings has four entries, this allows moving right
                         // while the cursor is below 3. The "< 1" test only matters if the list
                         // ever has fewer than two entries.
-                        if (CurrentDifficulty < 1 || CurrentDifficulty < SinglePlayerStrings.Length - 1) MovingDown = true;
+                        if (CurrentChoice < 1 || CurrentChoice < SinglePlayerStrings.Length - 1) MovingDown = true;
                     }
                     if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingUp && !MovingDown)
                     {
                         MenuSound.Play();
                         // The cursor position is cast straight to SinglePlayerGameType. The order
                         // of SinglePlayerStrings must match the enum order.
-                        Animations.SinglePlayerGameType = (SinglePlayerGameType)CurrentDifficulty;
+                        Animations.SinglePlayerGameType = (SinglePlayerGameType)CurrentChoice;
                         ShowSinglePlayer = false;
                         ShowSinglePlayerLevel = true;
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        // The cursor is reset because the level screen reuses CurrentDifficulty
+                        // The cursor is reset because the level screen reuses CurrentChoice
                         // for its own list.
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                     }
                     else if (gp.IsButtonDown(Buttons.B) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.B) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected)
                     {
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                         ShowSinglePlayer = false;
                         ShowPlayers = true;
                     }
@@ -750,29 +750,29 @@ namespace Catch_A_Cold
                         KeyboardState ks = Keyboard.GetState();
                         if (ks.IsKeyDown(Keys.Left))
                         {
-                            if(CurrentDifficulty > 0)MovingUp = true;
+                            if(CurrentChoice > 0)MovingUp = true;
                         }
                         else if (ks.IsKeyDown(Keys.Right))
                         {
-                            if (CurrentDifficulty < 1 || CurrentDifficulty < SinglePlayerStrings.Length - 1) MovingDown = true;
+                            if (CurrentChoice < 1 || CurrentChoice < SinglePlayerStrings.Length - 1) MovingDown = true;
                         }
                         if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
-                            Animations.SinglePlayerGameType = (SinglePlayerGameType)CurrentDifficulty;
+                            Animations.SinglePlayerGameType = (SinglePlayerGameType)CurrentChoice;
                             ShowSinglePlayer = false;
                             ShowSinglePlayerLevel = true;
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                         }
                         else if(ks.IsKeyDown(Keys.Escape) && PrevKS.IsKeyUp(Keys.Escape))
                         {
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                             ShowSinglePlayer = false;
                             ShowPlayers = true;
                         }
@@ -787,7 +787,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingUp = false;
-                            CurrentDifficulty--;
+                            CurrentChoice--;
                         }
                     }
                     else if (MovingDown)
@@ -797,7 +797,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingDown = false;
-                            CurrentDifficulty++;
+                            CurrentChoice++;
                         }
                     }
                     if (MovingPos == 0)
@@ -822,14 +822,14 @@ namespace Catch_A_Cold
                     GamePadState gp = GamePad.GetState(Animations.playerIndex[CurrentPlayer]);
                     if (gp.ThumbSticks.Left.X < -.15f)
                     {
-                        if (CurrentDifficulty > 0) MovingUp = true;
+                        if (CurrentChoice > 0) MovingUp = true;
                     }
                     else if (gp.ThumbSticks.Left.X > .15f)
                     {
                         // The cursor may advance while below length, so it can land on index
                         // length itself. Draw greys out entries whose index is above the unlocked
                         // count.
-                        if (CurrentDifficulty < length)
+                        if (CurrentChoice < length)
                             MovingDown = true;
                     }
                     if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingUp && !MovingDown)
@@ -837,7 +837,7 @@ namespace Catch_A_Cold
                         MenuSound.Play();
                         // In trial mode only levels 0 and 1 can start. Higher ones open the
                         // marketplace prompt instead.
-                        if (Guide.IsTrialMode && CurrentDifficulty > 1)
+                        if (Guide.IsTrialMode && CurrentChoice > 1)
                         {
                             frmTrial.Show();
                         }
@@ -845,12 +845,12 @@ namespace Catch_A_Cold
                         {
                             // The cursor is cast straight to SinglePlayerLevel, so
                             // SinglePlayerGameTypeStrings must stay in enum order.
-                            Animations.SinglePlayerLevel = (SinglePlayerLevel)CurrentDifficulty;
+                            Animations.SinglePlayerLevel = (SinglePlayerLevel)CurrentChoice;
                             if (play != null) play(playerData);
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                         }
                     }
                     else if (gp.IsButtonDown(Buttons.B) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.B) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected)
@@ -858,7 +858,7 @@ namespace Catch_A_Cold
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                         ShowSinglePlayerLevel = false;
                         ShowSinglePlayer = true;
                     }
@@ -867,28 +867,28 @@ namespace Catch_A_Cold
                         KeyboardState ks = Keyboard.GetState();
                         if (ks.IsKeyDown(Keys.Left))
                         {
-                            if (CurrentDifficulty > 0) MovingUp = true;
+                            if (CurrentChoice > 0) MovingUp = true;
                         }
                         else if (ks.IsKeyDown(Keys.Right))
                         {
-                            if (CurrentDifficulty < length)
+                            if (CurrentChoice < length)
                                 MovingDown = true;
                         }
                         if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
-                            if (Guide.IsTrialMode && CurrentDifficulty > 1)
+                            if (Guide.IsTrialMode && CurrentChoice > 1)
                             {
                                 frmTrial.Show();
                             }
                             else
                             {
-                                Animations.SinglePlayerLevel = (SinglePlayerLevel)CurrentDifficulty;
+                                Animations.SinglePlayerLevel = (SinglePlayerLevel)CurrentChoice;
                                 if (play != null)play(playerData);
                                 MovingPos = 0;
                                 MovingDown = false;
                                 MovingUp = false;
-                                CurrentDifficulty = 0;
+                                CurrentChoice = 0;
                             }
                         }
                         else if (ks.IsKeyDown(Keys.Escape) && PrevKS.IsKeyUp(Keys.Escape))
@@ -896,7 +896,7 @@ namespace Catch_A_Cold
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                             ShowSinglePlayerLevel = false;
                             ShowSinglePlayer = true;
                         }
@@ -911,7 +911,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingUp = false;
-                            CurrentDifficulty--;
+                            CurrentChoice--;
                         }
                     }
                     else if (MovingDown)
@@ -921,7 +921,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingDown = false;
-                            CurrentDifficulty++;
+                            CurrentChoice++;
                         }
                     }
                     if (MovingPos == 0)
@@ -936,31 +936,31 @@ namespace Catch_A_Cold
                         GamePadState gp = GamePad.GetState(index);
                         if (gp.ThumbSticks.Left.X < -.15f)
                         {
-                            if (CurrentDifficulty > 0) MovingUp = true;
+                            if (CurrentChoice > 0) MovingUp = true;
                         }
                         else if (gp.ThumbSticks.Left.X > .15f)
                         {
-                            if (CurrentDifficulty < 1 || CurrentDifficulty < DifficultyStrings.Length - 1) MovingDown = true;
+                            if (CurrentChoice < 1 || CurrentChoice < DifficultyStrings.Length - 1) MovingDown = true;
                         }
                         if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)index].IsButtonUp(Buttons.A) && PrevGP[(int)index].IsConnected && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
                             // The cursor is cast directly to Difficulty, so DifficultyStrings
                             // order must match the enum.
-                            Animations.Difficulty = (Difficulty)(CurrentDifficulty);
+                            Animations.Difficulty = (Difficulty)(CurrentChoice);
                             ShowDifficulty = false;
                             ShowDistance = true;
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                         }
                         else if (gp.IsButtonDown(Buttons.B) && PrevGP[(int)index].IsButtonUp(Buttons.B) && PrevGP[(int)index].IsConnected)
                         {
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                             ShowDifficulty = false;
                             ShowPlayers = true;
                         }
@@ -970,29 +970,29 @@ namespace Catch_A_Cold
                         KeyboardState ks = Keyboard.GetState();
                         if (ks.IsKeyDown(Keys.Left))
                         {
-                            if (CurrentDifficulty > 0) MovingUp = true;
+                            if (CurrentChoice > 0) MovingUp = true;
                         }
                         else if (ks.IsKeyDown(Keys.Right))
                         {
-                            if (CurrentDifficulty < 1 || CurrentDifficulty < DifficultyStrings.Length - 1) MovingDown = true;
+                            if (CurrentChoice < 1 || CurrentChoice < DifficultyStrings.Length - 1) MovingDown = true;
                         }
                         if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
-                            Animations.Difficulty = (Difficulty)(CurrentDifficulty);
+                            Animations.Difficulty = (Difficulty)(CurrentChoice);
                             ShowDifficulty = false;
                             ShowDistance = true;
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                         }
                         else if(ks.IsKeyDown(Keys.Escape) && PrevKS.IsKeyUp(Keys.Escape))
                         {
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                             ShowDifficulty = false;
                             ShowPlayers = true;
                         }
@@ -1007,7 +1007,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingUp = false;
-                            CurrentDifficulty--;
+                            CurrentChoice--;
                         }
                     }
                     else if (MovingDown)
@@ -1017,7 +1017,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingDown = false;
-                            CurrentDifficulty++;
+                            CurrentChoice++;
                         }
                     }
                     if (MovingPos == 0)
@@ -1030,18 +1030,18 @@ namespace Catch_A_Cold
                         GamePadState gp = GamePad.GetState(index);
                         if (gp.ThumbSticks.Left.X < -.15f)
                         {
-                            if (CurrentDifficulty > 0) MovingUp = true;
+                            if (CurrentChoice > 0) MovingUp = true;
                         }
                         else if (gp.ThumbSticks.Left.X > .15f)
                         {
-                            if (CurrentDifficulty < DistanceStrings.Length - 1) MovingDown = true;
+                            if (CurrentChoice < DistanceStrings.Length - 1) MovingDown = true;
                         }
                         if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)index].IsButtonUp(Buttons.A) && PrevGP[(int)index].IsConnected && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
                             // Sprint and Speedy are open in trial mode. Every other distance shows
                             // the trial form instead.
-                            if (DistanceStrings[CurrentDifficulty] == "Sprint")
+                            if (DistanceStrings[CurrentChoice] == "Sprint")
                             {
                                 Animations.GameMode = Mode.Sprint;
                                 // Online hosts create the network session here and move to the
@@ -1059,9 +1059,9 @@ namespace Catch_A_Cold
                                 MovingPos = 0;
                                 MovingDown = false;
                                 MovingUp = false;
-                                CurrentDifficulty = 0;
+                                CurrentChoice = 0;
                             }
-                            else if (DistanceStrings[CurrentDifficulty] == "Speedy")
+                            else if (DistanceStrings[CurrentChoice] == "Speedy")
                             {
                                 Animations.GameMode = Mode.Speedy;
                                 if (Online)
@@ -1077,7 +1077,7 @@ namespace Catch_A_Cold
                                 MovingPos = 0;
                                 MovingDown = false;
                                 MovingUp = false;
-                                CurrentDifficulty = 0;
+                                CurrentChoice = 0;
                             }
                             else if (Guide.IsTrialMode)
                             {
@@ -1085,11 +1085,11 @@ namespace Catch_A_Cold
                             }
                             else
                             {
-                                if (DistanceStrings[CurrentDifficulty] == "Normal")
+                                if (DistanceStrings[CurrentChoice] == "Normal")
                                     Animations.GameMode = Mode.Normal;
-                                else if (DistanceStrings[CurrentDifficulty] == "Powerful")
+                                else if (DistanceStrings[CurrentChoice] == "Powerful")
                                     Animations.GameMode = Mode.Powerful;
-                                else if (DistanceStrings[CurrentDifficulty] == "Marathon")
+                                else if (DistanceStrings[CurrentChoice] == "Marathon")
                                     Animations.GameMode = Mode.Marathon;
                                 if (Online)
                                 {
@@ -1104,7 +1104,7 @@ namespace Catch_A_Cold
                                 MovingPos = 0;
                                 MovingDown = false;
                                 MovingUp = false;
-                                CurrentDifficulty = 0;
+                                CurrentChoice = 0;
                             }
                         }
                         else if (gp.IsButtonDown(Buttons.B) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.B) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected)
@@ -1112,7 +1112,7 @@ namespace Catch_A_Cold
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                             ShowDistance = false;
                             ShowDifficulty = true;
                         }
@@ -1122,17 +1122,17 @@ namespace Catch_A_Cold
                         KeyboardState ks = Keyboard.GetState();
                         if (ks.IsKeyDown(Keys.Left))
                         {
-                            if (CurrentDifficulty > 0) MovingUp = true;
+                            if (CurrentChoice > 0) MovingUp = true;
                         }
                         else if (ks.IsKeyDown(Keys.Right))
                         {
-                            if (CurrentDifficulty < DistanceStrings.Length - 1) MovingDown = true;
+                            if (CurrentChoice < DistanceStrings.Length - 1) MovingDown = true;
                         }
 
                         if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
-                            if (DistanceStrings[CurrentDifficulty] == "Sprint")
+                            if (DistanceStrings[CurrentChoice] == "Sprint")
                             {
                                 Animations.GameMode = Mode.Sprint;
                                 if (Online)
@@ -1148,9 +1148,9 @@ namespace Catch_A_Cold
                                 MovingPos = 0;
                                 MovingDown = false;
                                 MovingUp = false;
-                                CurrentDifficulty = 0;
+                                CurrentChoice = 0;
                             }
-                            else if (DistanceStrings[CurrentDifficulty] == "Speedy")
+                            else if (DistanceStrings[CurrentChoice] == "Speedy")
                             {
                                 Animations.GameMode = Mode.Speedy;
                                 if (Online)
@@ -1166,7 +1166,7 @@ namespace Catch_A_Cold
                                 MovingPos = 0;
                                 MovingDown = false;
                                 MovingUp = false;
-                                CurrentDifficulty = 0;
+                                CurrentChoice = 0;
                             }
                             else if (Guide.IsTrialMode)
                             {
@@ -1174,11 +1174,11 @@ namespace Catch_A_Cold
                             }
                             else
                             {
-                                if (DistanceStrings[CurrentDifficulty] == "Normal")
+                                if (DistanceStrings[CurrentChoice] == "Normal")
                                     Animations.GameMode = Mode.Normal;
-                                else if (DistanceStrings[CurrentDifficulty] == "Powerful")
+                                else if (DistanceStrings[CurrentChoice] == "Powerful")
                                     Animations.GameMode = Mode.Powerful;
-                                else if (DistanceStrings[CurrentDifficulty] == "Marathon")
+                                else if (DistanceStrings[CurrentChoice] == "Marathon")
                                     Animations.GameMode = Mode.Marathon;
                                 if (Online)
                                 {
@@ -1193,7 +1193,7 @@ namespace Catch_A_Cold
                                 MovingPos = 0;
                                 MovingDown = false;
                                 MovingUp = false;
-                                CurrentDifficulty = 0;
+                                CurrentChoice = 0;
                             }
                         }
                         else if (ks.IsKeyDown(Keys.Escape) && PrevKS.IsKeyUp(Keys.Escape))
@@ -1201,7 +1201,7 @@ namespace Catch_A_Cold
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                             ShowDistance = false;
                             ShowDifficulty = true;
                         }
@@ -1260,7 +1260,7 @@ namespace Catch_A_Cold
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                         ShowCreate = false;
                         ShowPlayers = true;
                         Online = false;
@@ -1275,7 +1275,7 @@ namespace Catch_A_Cold
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                         ShowCreate = false;
                         ShowPlayers = true;
                         Online = false;
@@ -1342,7 +1342,7 @@ namespace Catch_A_Cold
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                         ShowJoin = false;
                         ShowPlayers = true;
                         Online = false;
@@ -1358,7 +1358,7 @@ namespace Catch_A_Cold
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                         ShowJoin = false;
                         ShowPlayers = true;
                         Online = false;
@@ -1436,7 +1436,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingUp = false;
-                            CurrentDifficulty--;
+                            CurrentChoice--;
                         }
                     }
                     else if (MovingDown)
@@ -1446,7 +1446,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingDown = false;
-                            CurrentDifficulty++;
+                            CurrentChoice++;
                         }
                     }
                     if (MovingPos == 0)
@@ -1458,21 +1458,21 @@ namespace Catch_A_Cold
 
                     if (gp.ThumbSticks.Left.X < -.15f)
                     {
-                        if (CurrentDifficulty > 0) MovingUp = true;
+                        if (CurrentChoice > 0) MovingUp = true;
                     }
                     else if (gp.ThumbSticks.Left.X > .15f)
                     {
-                        if (CurrentDifficulty < ColorStrings.Length - 1) MovingDown = true;
+                        if (CurrentChoice < ColorStrings.Length - 1) MovingDown = true;
                     }
                     if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingUp && !MovingDown)
                     {
                         MenuSound.Play();
-                        if (CurrentDifficulty != 0)
+                        if (CurrentChoice != 0)
                         {
                             // Colours is indexed from the same cursor as ColorStrings. Entry 0
                             // ("Random Color") is handled below, and indices 1..6 map to Red
                             // through Orange.
-                            Animations.PlayerColor[CurrentPlayer] = Colors[CurrentDifficulty];
+                            Animations.PlayerColor[CurrentPlayer] = Colors[CurrentChoice];
                         }
                         else
                         {
@@ -1501,7 +1501,7 @@ namespace Catch_A_Cold
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                         ShowColors = false;
                         // Joining goes straight to the session search after the colour, so the
                         // colour is already set when JoinSession sends it.
@@ -1528,7 +1528,7 @@ namespace Catch_A_Cold
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                         ShowColors = false;
                         // Backing out of player two's colour returns to the player-2 prompt
                         // instead of the main menu.
@@ -1547,18 +1547,18 @@ namespace Catch_A_Cold
                         KeyboardState ks = Keyboard.GetState();
                         if (ks.IsKeyDown(Keys.Left))
                         {
-                            if (CurrentDifficulty > 0) MovingUp = true;
+                            if (CurrentChoice > 0) MovingUp = true;
                         }
                         else if (ks.IsKeyDown(Keys.Right))
                         {
-                            if (CurrentDifficulty < ColorStrings.Length - 1) MovingDown = true;
+                            if (CurrentChoice < ColorStrings.Length - 1) MovingDown = true;
                         }
                         if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
-                            if (CurrentDifficulty != 0)
+                            if (CurrentChoice != 0)
                             {
-                                Animations.PlayerColor[CurrentPlayer] = Colors[CurrentDifficulty];
+                                Animations.PlayerColor[CurrentPlayer] = Colors[CurrentChoice];
                             }
                             else
                             {
@@ -1581,7 +1581,7 @@ namespace Catch_A_Cold
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                             ShowColors = false;
                             if (OnlineJoin)
                             {
@@ -1606,7 +1606,7 @@ namespace Catch_A_Cold
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                             ShowColors = false;
                             if (SecondColors)
                             {
@@ -1628,7 +1628,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingUp = false;
-                            CurrentDifficulty--;
+                            CurrentChoice--;
                         }
                     }
                     else if (MovingDown)
@@ -1638,7 +1638,7 @@ namespace Catch_A_Cold
                         {
                             MovingPos = 0;
                             MovingDown = false;
-                            CurrentDifficulty++;
+                            CurrentChoice++;
                         }
                     }
                     if (MovingPos == 0)
@@ -1652,11 +1652,11 @@ namespace Catch_A_Cold
                     // direction.
                     if (gp.ThumbSticks.Left.X < -.15f && !MovingUp)
                     {
-                        if (CurrentDifficulty > 0) MovingUp = true;
+                        if (CurrentChoice > 0) MovingUp = true;
                     }
                     else if (gp.ThumbSticks.Left.X > .15f && !MovingDown)
                     {
-                        if (CurrentDifficulty < OnlineStrings.Length - 1) MovingDown = true;
+                        if (CurrentChoice < OnlineStrings.Length - 1) MovingDown = true;
                     }
                     if (gp.IsButtonDown(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.A) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected && !MovingUp && !MovingDown)
                     {
@@ -1664,7 +1664,7 @@ namespace Catch_A_Cold
                         // Entry 0 is "Join Game" and entry 1 is "Create Game". Both go through
                         // colour selection first, with OnlineJoin/OnlineCreate choosing where
                         // colour selection leads.
-                        if (CurrentDifficulty == 0)
+                        if (CurrentChoice == 0)
                         {
                             ShowOnline = false;
                             Online = true;
@@ -1685,7 +1685,7 @@ namespace Catch_A_Cold
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                     }
                     else if (gp.IsButtonDown(Buttons.B) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsButtonUp(Buttons.B) && PrevGP[(int)Animations.playerIndex[CurrentPlayer]].IsConnected)
                     {
@@ -1693,7 +1693,7 @@ namespace Catch_A_Cold
                         MovingPos = 0;
                         MovingDown = false;
                         MovingUp = false;
-                        CurrentDifficulty = 0;
+                        CurrentChoice = 0;
                         ShowOnline = false;
                         ShowPlayers = true;
                     }
@@ -1703,16 +1703,16 @@ namespace Catch_A_Cold
                         KeyboardState ks = Keyboard.GetState();
                         if (ks.IsKeyDown(Keys.Left) && !MovingUp)
                         {
-                            if (CurrentDifficulty > 0) MovingUp = true;
+                            if (CurrentChoice > 0) MovingUp = true;
                         }
                         else if (ks.IsKeyDown(Keys.Right) && !MovingRight)
                         {
-                            if (CurrentDifficulty < OnlineStrings.Length - 1) MovingDown = true;
+                            if (CurrentChoice < OnlineStrings.Length - 1) MovingDown = true;
                         }
                         if (ks.IsKeyDown(Keys.Enter) && PrevKS.IsKeyUp(Keys.Enter) && !MovingUp && !MovingDown)
                         {
                             MenuSound.Play();
-                            if (CurrentDifficulty == 0)
+                            if (CurrentChoice == 0)
                             {
                                 ShowOnline = false;
                                 Online = true;
@@ -1733,14 +1733,14 @@ namespace Catch_A_Cold
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                         }
                         else if (ks.IsKeyDown(Keys.Escape) && PrevKS.IsKeyUp(Keys.Escape))
                         {
                             MovingPos = 0;
                             MovingDown = false;
                             MovingUp = false;
-                            CurrentDifficulty = 0;
+                            CurrentChoice = 0;
                             ShowOnline = false;
                             ShowPlayers = true;
                         }
@@ -1956,14 +1956,14 @@ namespace Catch_A_Cold
                             ),
                             Color.White);
 
-                    for (i = 0; i < CurrentDifficulty; i++)
+                    for (i = 0; i < CurrentChoice; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(DifficultyStrings[i]).X > 256f) width = MessageFont.MeasureString(DifficultyStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
-                        if (CurrentDifficulty == i && !MovingDown && !MovingUp) c = Color.White;
+                        if (CurrentChoice == i && !MovingDown && !MovingUp) c = Color.White;
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     spriteBatch.End();
@@ -1972,13 +1972,13 @@ namespace Catch_A_Cold
                     effect.Parameters["Potency"].SetValue(.02f);
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
                     effect.CurrentTechnique.Passes[0].Apply();
-                    i = CurrentDifficulty;
+                    i = CurrentChoice;
                     width = 512f;
                     if (MessageFont.MeasureString(DifficultyStrings[i]).X > 256f) width = MessageFont.MeasureString(DifficultyStrings[i]).X * 2f;
                     c = new Color(1f, 1f, 1f, .6f);
-                    if (CurrentDifficulty == i && !MovingDown && !MovingUp) c = Color.White;
+                    if (CurrentChoice == i && !MovingDown && !MovingUp) c = Color.White;
                     spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     spriteBatch.End();
                     effect.Parameters["Potency"].SetValue(0.005f);
@@ -1988,21 +1988,21 @@ namespace Catch_A_Cold
                     {
                         spriteBatch.DrawString(MessageFont, DifficultyStrings[i],
                              new Vector2(
-                                 (int)((view.Width / 2 - MessageFont.MeasureString(DifficultyStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentDifficulty)),
+                                 (int)((view.Width / 2 - MessageFont.MeasureString(DifficultyStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentChoice)),
                                 (int)(( view.Height - 100 ) - (MessageFont.MeasureString(DifficultyStrings[i]).Y / 2))
                             ),
                             Color.White);
                     }
                     spriteBatch.End();
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
-                    for (i = CurrentDifficulty + 1; i < DifficultyStrings.Length; i++)
+                    for (i = CurrentChoice + 1; i < DifficultyStrings.Length; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(DifficultyStrings[i]).X > 256f) width = MessageFont.MeasureString(DifficultyStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
-                        if (CurrentDifficulty == i && !MovingDown && !MovingUp) c = Color.White;
+                        if (CurrentChoice == i && !MovingDown && !MovingUp) c = Color.White;
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     DrawButtonDescriptions("Normal is the suggested difficulty");
@@ -2024,13 +2024,13 @@ namespace Catch_A_Cold
                             ),
                             Color.White);
 
-                    for (i = 0; i < CurrentDifficulty; i++)
+                    for (i = 0; i < CurrentChoice; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(DistanceStrings[i]).X > 256f) width = MessageFont.MeasureString(DistanceStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     spriteBatch.End();
@@ -2039,13 +2039,13 @@ namespace Catch_A_Cold
                     effect.Parameters["Potency"].SetValue(.02f);
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
                     effect.CurrentTechnique.Passes[0].Apply();
-                    i = CurrentDifficulty;
+                    i = CurrentChoice;
                     width = 512f;
                     if (MessageFont.MeasureString(DistanceStrings[i]).X > 256f) width = MessageFont.MeasureString(DistanceStrings[i]).X * 2f;
                     c = new Color(1f, 1f, 1f, .6f);
-                    if (CurrentDifficulty == i && !MovingRight && !MovingLeft) c = Color.White;
+                    if (CurrentChoice == i && !MovingRight && !MovingLeft) c = Color.White;
                     spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     spriteBatch.End();
                     effect.Parameters["Potency"].SetValue(0.005f);
@@ -2055,31 +2055,31 @@ namespace Catch_A_Cold
                     {
                         spriteBatch.DrawString(MessageFont, DistanceStrings[i],
                              new Vector2(
-                                 (int)((view.Width / 2 - MessageFont.MeasureString(DistanceStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentDifficulty)),
+                                 (int)((view.Width / 2 - MessageFont.MeasureString(DistanceStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentChoice)),
                                 (int)(( view.Height - 100 ) - (MessageFont.MeasureString(DistanceStrings[i]).Y / 2))
                             ),
                             Color.White);
                     }
                     spriteBatch.End();
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
-                    for (i = CurrentDifficulty + 1; i < DistanceStrings.Length; i++)
+                    for (i = CurrentChoice + 1; i < DistanceStrings.Length; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(DistanceStrings[i]).X > 256f) width = MessageFont.MeasureString(DistanceStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
-                    if (DistanceStrings[CurrentDifficulty] == "Speedy")
+                    if (DistanceStrings[CurrentChoice] == "Speedy")
                         DrawButtonDescriptions("Can you keep up?");
-                    else if(DistanceStrings[CurrentDifficulty] == "Sprint")
+                    else if(DistanceStrings[CurrentChoice] == "Sprint")
                         DrawButtonDescriptions("Funnest game to play with a group.");
-                    else if (DistanceStrings[CurrentDifficulty] == "Powerful")
+                    else if (DistanceStrings[CurrentChoice] == "Powerful")
                         DrawButtonDescriptions("Like Powerups, RBCs, DNA? You'll like this.");
-                    else if (DistanceStrings[CurrentDifficulty] == "Marathon")
+                    else if (DistanceStrings[CurrentChoice] == "Marathon")
                         DrawButtonDescriptions("Warning: Extremely long game.");
-                    else if(DistanceStrings[CurrentDifficulty] == "Normal")
+                    else if(DistanceStrings[CurrentChoice] == "Normal")
                         DrawButtonDescriptions("You guessed it, standard game.");
                 }
                 else if (ShowSinglePlayer)
@@ -2099,13 +2099,13 @@ namespace Catch_A_Cold
                             ),
                             Color.White);
 
-                    for (i = 0; i < CurrentDifficulty; i++)
+                    for (i = 0; i < CurrentChoice; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(SinglePlayerStrings[i]).X > 256f) width = MessageFont.MeasureString(SinglePlayerStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     spriteBatch.End();
@@ -2114,13 +2114,13 @@ namespace Catch_A_Cold
                     effect.Parameters["Potency"].SetValue(.02f);
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
                     effect.CurrentTechnique.Passes[0].Apply();
-                    i = CurrentDifficulty;
+                    i = CurrentChoice;
                     width = 512f;
                     if (MessageFont.MeasureString(SinglePlayerStrings[i]).X > 256f) width = MessageFont.MeasureString(SinglePlayerStrings[i]).X * 2f;
                     c = new Color(1f, 1f, 1f, .6f);
-                    if (CurrentDifficulty == i && !MovingRight && !MovingLeft) c = Color.White;
+                    if (CurrentChoice == i && !MovingRight && !MovingLeft) c = Color.White;
                     spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     spriteBatch.End();
                     effect.Parameters["Potency"].SetValue(0.005f);
@@ -2130,20 +2130,20 @@ namespace Catch_A_Cold
                     {
                         spriteBatch.DrawString(MessageFont, SinglePlayerStrings[i],
                              new Vector2(
-                                 (int)((view.Width / 2 - MessageFont.MeasureString(SinglePlayerStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentDifficulty)),
+                                 (int)((view.Width / 2 - MessageFont.MeasureString(SinglePlayerStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentChoice)),
                                 (int)(( view.Height - 100 ) - (MessageFont.MeasureString(SinglePlayerStrings[i]).Y / 2))
                             ),
                             Color.White);
                     }
                     spriteBatch.End();
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
-                    for (i = CurrentDifficulty + 1; i < SinglePlayerStrings.Length; i++)
+                    for (i = CurrentChoice + 1; i < SinglePlayerStrings.Length; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(SinglePlayerStrings[i]).X > 256f) width = MessageFont.MeasureString(SinglePlayerStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     DrawButtonDescriptions("Too good for your friends? Try these challenges.");
@@ -2165,13 +2165,13 @@ namespace Catch_A_Cold
                             ),
                             Color.White);
 
-                    for (i = 0; i < CurrentDifficulty; i++)
+                    for (i = 0; i < CurrentChoice; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(SinglePlayerGameTypeStrings[i]).X > 256f) width = MessageFont.MeasureString(SinglePlayerGameTypeStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     spriteBatch.End();
@@ -2180,13 +2180,13 @@ namespace Catch_A_Cold
                     effect.Parameters["Potency"].SetValue(.02f);
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
                     effect.CurrentTechnique.Passes[0].Apply();
-                    i = CurrentDifficulty;
+                    i = CurrentChoice;
                     width = 512f;
                     if (MessageFont.MeasureString(SinglePlayerGameTypeStrings[i]).X > 256f) width = MessageFont.MeasureString(SinglePlayerGameTypeStrings[i]).X * 2f;
                     c = new Color(1f, 1f, 1f, .6f);
-                    if (CurrentDifficulty == i && !MovingRight && !MovingLeft) c = Color.White;
+                    if (CurrentChoice == i && !MovingRight && !MovingLeft) c = Color.White;
                     spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     spriteBatch.End();
                     effect.Parameters["Potency"].SetValue(0.005f);
@@ -2196,14 +2196,14 @@ namespace Catch_A_Cold
                     {
                         spriteBatch.DrawString(MessageFont, SinglePlayerGameTypeStrings[i],
                              new Vector2(
-                                 (int)((view.Width / 2 - MessageFont.MeasureString(SinglePlayerGameTypeStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentDifficulty)),
+                                 (int)((view.Width / 2 - MessageFont.MeasureString(SinglePlayerGameTypeStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentChoice)),
                                 (int)(( view.Height - 100 ) - (MessageFont.MeasureString(SinglePlayerGameTypeStrings[i]).Y / 2))
                             ),
                             Color.White);
                     }
                     spriteBatch.End();
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
-                    for (i = CurrentDifficulty + 1; i < SinglePlayerGameTypeStrings.Length; i++)
+                    for (i = CurrentChoice + 1; i < SinglePlayerGameTypeStrings.Length; i++)
                     {
                         c = new Color(1f, 1f, 1f, .6f);
                         if (Animations.SinglePlayerGameType == SinglePlayerGameType.TopSpeed)
@@ -2231,7 +2231,7 @@ namespace Catch_A_Cold
                         width = 512f;
                         if (MessageFont.MeasureString(SinglePlayerGameTypeStrings[i]).X > 256f) width = MessageFont.MeasureString(SinglePlayerGameTypeStrings[i]).X * 2f;
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     if (Animations.SinglePlayerGameType == SinglePlayerGameType.TopSpeed)
@@ -2263,13 +2263,13 @@ namespace Catch_A_Cold
                             ),
                             Color.White);
 
-                    for (i = 0; i < CurrentDifficulty; i++)
+                    for (i = 0; i < CurrentChoice; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(ColorStrings[i]).X > 256f) width = MessageFont.MeasureString(ColorStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     spriteBatch.End();
@@ -2278,13 +2278,13 @@ namespace Catch_A_Cold
                     effect.Parameters["Potency"].SetValue(.02f);
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
                     effect.CurrentTechnique.Passes[0].Apply();
-                    i = CurrentDifficulty;
+                    i = CurrentChoice;
                     width = 512f;
                     if (MessageFont.MeasureString(ColorStrings[i]).X > 256f) width = MessageFont.MeasureString(ColorStrings[i]).X * 2f;
                     c = new Color(1f, 1f, 1f, .6f);
-                    if (CurrentDifficulty == i && !MovingRight && !MovingLeft) c = Color.White;
+                    if (CurrentChoice == i && !MovingRight && !MovingLeft) c = Color.White;
                     spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     spriteBatch.End();
                     effect.Parameters["Potency"].SetValue(0.005f);
@@ -2294,20 +2294,20 @@ namespace Catch_A_Cold
                     {
                         spriteBatch.DrawString(MessageFont, ColorStrings[i],
                              new Vector2(
-                                 (int)((view.Width / 2 - MessageFont.MeasureString(ColorStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentDifficulty)),
+                                 (int)((view.Width / 2 - MessageFont.MeasureString(ColorStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentChoice)),
                                 (int)(( view.Height - 100 ) - (MessageFont.MeasureString(ColorStrings[i]).Y / 2))
                             ),
                             Color.White);
                     }
                     spriteBatch.End();
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
-                    for (i = CurrentDifficulty + 1; i < ColorStrings.Length; i++)
+                    for (i = CurrentChoice + 1; i < ColorStrings.Length; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(ColorStrings[i]).X > 256f) width = MessageFont.MeasureString(ColorStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     DrawButtonDescriptions("Pick your color. Don't mess up you only get one chance.");
@@ -2330,13 +2330,13 @@ namespace Catch_A_Cold
                             ),
                             Color.White);
 
-                    for (i = 0; i < CurrentDifficulty; i++)
+                    for (i = 0; i < CurrentChoice; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(OnlineStrings[i]).X > 256f) width = MessageFont.MeasureString(OnlineStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     spriteBatch.End();
@@ -2345,13 +2345,13 @@ namespace Catch_A_Cold
                     effect.Parameters["Potency"].SetValue(.02f);
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
                     effect.CurrentTechnique.Passes[0].Apply();
-                    i = CurrentDifficulty;
+                    i = CurrentChoice;
                     width = 512f;
                     if (MessageFont.MeasureString(OnlineStrings[i]).X > 256f) width = MessageFont.MeasureString(OnlineStrings[i]).X * 2f;
                     c = new Color(1f, 1f, 1f, .6f);
-                    if (CurrentDifficulty == i && !MovingRight && !MovingLeft) c = Color.White;
+                    if (CurrentChoice == i && !MovingRight && !MovingLeft) c = Color.White;
                     spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     spriteBatch.End();
                     effect.Parameters["Potency"].SetValue(0.005f);
@@ -2361,20 +2361,20 @@ namespace Catch_A_Cold
                     {
                         spriteBatch.DrawString(MessageFont, OnlineStrings[i],
                              new Vector2(
-                                 (int)((view.Width / 2 - MessageFont.MeasureString(OnlineStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentDifficulty)),
+                                 (int)((view.Width / 2 - MessageFont.MeasureString(OnlineStrings[i]).X / 2) - MovingPos + 300 * (i - CurrentChoice)),
                                 (int)(( view.Height - 100 ) - (MessageFont.MeasureString(OnlineStrings[i]).Y / 2))
                             ),
                             Color.White);
                     }
                     spriteBatch.End();
                     spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
-                    for (i = CurrentDifficulty + 1; i < OnlineStrings.Length; i++)
+                    for (i = CurrentChoice + 1; i < OnlineStrings.Length; i++)
                     {
                         width = 512f;
                         if (MessageFont.MeasureString(OnlineStrings[i]).X > 256f) width = MessageFont.MeasureString(OnlineStrings[i]).X * 2f;
                         c = new Color(1f, 1f, 1f, .6f);
                         spriteBatch.Draw(Button,
-                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentDifficulty)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
+                            new Rectangle((int)(view.Width / 2 - width / 2 - MovingPos + 300 * (i - CurrentChoice)), ((view.Height - 100) - (Button.Height / 2)), (int)width, Button.Height),
                             c);
                     }
                     DrawButtonDescriptions("Awwe, no friends? We'll find one for you.");
