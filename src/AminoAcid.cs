@@ -190,25 +190,25 @@ namespace Catch_A_Cold
                         // strands.
                         for (float x = 1; x < (Next - Last).Length() - 1; x++)
                         {
-                            Vector3 lastlast = Next - Last;
-                            lastlast.Normalize();
-                            Vector3 lastlast2 = Last + (lastlast * x);
-                            for (i = (int)lastlast2.Y - (flip / 2); i < (int)lastlast2.Y + (flip / 2); i++)
+                            Vector3 rungDirection = Next - Last;
+                            rungDirection.Normalize();
+                            Vector3 rungPoint = Last + (rungDirection * x);
+                            for (i = (int)rungPoint.Y - (flip / 2); i < (int)rungPoint.Y + (flip / 2); i++)
                             {
                                 if (i > 0 && i < Tex[u].Height)
                                 {
-                                    if (Pixels[(int)lastlast2.X + i * Tex[u].Width].z <= lastlast2.Z)
+                                    if (Pixels[(int)rungPoint.X + i * Tex[u].Width].z <= rungPoint.Z)
                                     {
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].x = lastlast2.X;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].z = lastlast2.Z;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].y = i;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].Brightness = (float)(Math.Abs(lastlast.X)) * (float)(1 - ((Math.Abs(i - lastlast2.Y) / (flip / 2)))) * 2;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].x = rungPoint.X;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].z = rungPoint.Z;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].y = i;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].Brightness = (float)(Math.Abs(rungDirection.X)) * (float)(1 - ((Math.Abs(i - rungPoint.Y) / (flip / 2)))) * 2;
                                         // The rung colour index is v/18. With 18 colours, any v
                                         // from 324 up indexes past the end. A 64-wide texture is
                                         // 128 tall, so it stays in range.
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].R = (float)(Colors[(int)v / 18].R) / 255;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].G = (float)(Colors[(int)v / 18].G) / 255;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].B = (float)(Colors[(int)v / 18].B) / 255;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].R = (float)(Colors[(int)v / 18].R) / 255;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].G = (float)(Colors[(int)v / 18].G) / 255;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].B = (float)(Colors[(int)v / 18].B) / 255;
                                     }
                                 }
                             }
@@ -315,22 +315,22 @@ namespace Catch_A_Cold
                         last = (int)v;
                         for (float x = 1; x < (Next - Last).Length() - 1; x++)
                         {
-                            Vector3 lastlast = Next - Last;
-                            lastlast.Normalize();
-                            Vector3 lastlast2 = Last + (lastlast * x);
-                            for (i = (int)lastlast2.Y - (flip / 2); i < (int)lastlast2.Y + (flip / 2); i++)
+                            Vector3 rungDirection = Next - Last;
+                            rungDirection.Normalize();
+                            Vector3 rungPoint = Last + (rungDirection * x);
+                            for (i = (int)rungPoint.Y - (flip / 2); i < (int)rungPoint.Y + (flip / 2); i++)
                             {
                                 if (i > 0 && i < Tex[u].Height)
                                 {
-                                    if (Pixels[(int)lastlast2.X + i * Tex[u].Width].z <= lastlast2.Z)
+                                    if (Pixels[(int)rungPoint.X + i * Tex[u].Width].z <= rungPoint.Z)
                                     {
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].x = lastlast2.X;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].z = lastlast2.Z;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].y = i;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].Brightness = (float)(Math.Abs(lastlast.X)) * (float)(1 - ((Math.Abs(i - lastlast2.Y) / (flip / 2)))) * 2;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].R = (float)(Colors[(int)v / 18].R) / 255;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].G = (float)(Colors[(int)v / 18].G) / 255;
-                                        Pixels[(int)lastlast2.X + i * Tex[u].Width].B = (float)(Colors[(int)v / 18].B) / 255;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].x = rungPoint.X;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].z = rungPoint.Z;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].y = i;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].Brightness = (float)(Math.Abs(rungDirection.X)) * (float)(1 - ((Math.Abs(i - rungPoint.Y) / (flip / 2)))) * 2;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].R = (float)(Colors[(int)v / 18].R) / 255;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].G = (float)(Colors[(int)v / 18].G) / 255;
+                                        Pixels[(int)rungPoint.X + i * Tex[u].Width].B = (float)(Colors[(int)v / 18].B) / 255;
                                     }
                                 }
                             }

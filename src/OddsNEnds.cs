@@ -167,10 +167,10 @@ namespace Catch_A_Cold
         public static int WordWrap(SpriteFont sf, SpriteBatch sb, string Text, Rectangle DrawRect, int OffsetX,
                 int OffsetY, Color FontColor, char? NewLine)
         {
-            // aa counts how many characters have been consumed across all drawn lines. It becomes
+            // consumed counts how many characters have been taken across all drawn lines. It becomes
             // the restart index for the next line, so a word cut off by the width is re-read on
             // the next line.
-            int aa = 0;
+            int consumed = 0;
             int ln = 0;
             for(int i = 0; i < Text.Length; )
             {
@@ -191,11 +191,11 @@ namespace Catch_A_Cold
                     NewWord += Text.Substring(i, 1);
 
                     // A word is committed at a space, at the end of the text, or just before a
-                    // NewLine character. Only committed words count toward aa, so a partial word
+                    // NewLine character. Only committed words count toward consumed, so a partial word
                     // spilling past the width is re-read on the next line.
                     if ((NewLine.HasValue && i == Text.Replace(NewLine.ToString(), "").Length - 1) || (i == Text.Length - 1) || (Text.Substring(i, 1) == " ") || (NewLine.HasValue && i != Text.Length - 1 && Text.Substring(i + 1, 1) == NewLine.ToString()))
                     {
-                        aa += NewWord.Length;
+                        consumed += NewWord.Length;
 
                         // A word that sits right before a line break has the NewLine character
                         // trimmed so it is not drawn.
@@ -213,7 +213,7 @@ namespace Catch_A_Cold
                 // after it instead of re-reading it forever.
                 if (DrawString == "" && NewWord != "")
                 {
-                    aa += NewWord.Length;
+                    consumed += NewWord.Length;
                     DrawString = NewWord;
                 }
 
@@ -224,8 +224,8 @@ namespace Catch_A_Cold
                     // This steps over the NewLine character itself so the next line starts after
                     // it.
                     if (NewLine.HasValue && i < Text.Length && Text.Substring(i, 1) == NewLine.ToString())
-                        aa += 1;
-                    i = aa;
+                        consumed += 1;
+                    i = consumed;
 
                     // Each line is placed one line height below the previous one, using the
                     // measured height of the current line.

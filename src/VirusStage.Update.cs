@@ -1578,17 +1578,17 @@ namespace Catch_A_Cold
                                                 // the stick.
                                                 if (this.Player[i].ks.IsKeyDown(Keys.Down) || this.Player[i].ks.IsKeyDown(Keys.Up))
                                                 {
-                                                    int newint = 1;
+                                                    int sign = 1;
                                                     if (this.Player[i].ks.IsKeyDown(Keys.Down))
-                                                        newint = -1;
+                                                        sign = -1;
 
-                                                    this.Player[i].Position.X += 5 * newint * -(float)Math.Sin(CurrentRotation + rot);
+                                                    this.Player[i].Position.X += 5 * sign * -(float)Math.Sin(CurrentRotation + rot);
                                                     if (this.Player[i].Position.X < view.TitleSafeArea.X + this.Player[i].Width / 2f)
                                                         this.Player[i].Position.X = view.TitleSafeArea.X + this.Player[i].Width / 2f;
                                                     else if (this.Player[i].Position.X > view.TitleSafeArea.X + this.Player[i].Width * 2)
                                                         this.Player[i].Position.X = view.TitleSafeArea.X + this.Player[i].Width * 2;
 
-                                                    this.Player[i].Rotation -= this.Player[i].RotationAmount * newint * playerconstant * (float)Math.Cos(CurrentRotation + rot);
+                                                    this.Player[i].Rotation -= this.Player[i].RotationAmount * sign * playerconstant * (float)Math.Cos(CurrentRotation + rot);
 
                                                     if (Math.Abs(this.Player[i].Rotation) < 0.000001f)
                                                         this.Player[i].Rotation = 0;
